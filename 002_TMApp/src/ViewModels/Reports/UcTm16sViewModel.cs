@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data.SQLite;
+using System.Globalization;
+using System.Threading.Tasks;
+
+using log4net;
+
+using Prism.Dialogs;
+using Prism.Mvvm;
+using Prism.Navigation.Regions;
+
+using TMApp.Extentions;
+using TMApp.Models;
+using TMApp.Properties;
+
+using Unity;
+
+namespace TMApp.ViewModels.Reports;
+/// <summary>
+/// 16原紙出力 1ブロック分のViewModel
+/// </summary>
+[RegionMemberLifetime(KeepAlive = false)]
+public class UcTm16sViewModel : BindableBase, ITmExcelBlock
+{
+    private readonly IBaseSetting baseSetting;
+
+    private readonly IBoxDataMethod boxDataMethod;
+
+    private readonly IPlayerDataMethod playerDataMethod;
+
+    private readonly ILog log;
+
+    private readonly IDialogService dialogService;
+
+    private readonly IGameResultMethod gameResultMethod;
+
+    /// <summary>
+    /// 全権取得終了後保存用
+    /// ・任意の1回戦までの取得でstatic化する
+    /// </summary>
+    private ObservableCollection<IGameResult> GameResult;
+
+    /// <summary>
+    /// 全BOXデータ
+    /// </summary>
+    private List<IBoxData> boxDatas;
+
+    /// <summary>
+    /// 全選手データ
+    /// </summary>
+    private List<IPlayerData> playerDatas;
+
+    private readonly ITmPrintMethod tmPrintMethod;
+
+    /// <summary>
+    /// 選択情報
+    /// </summary>
+
+    public ITmSelect TmSelect { get; set; }
+
+    /// <summary>
+    /// 棄権フラグ
+    /// </summary>
+    public ObservableCollection<KikenFlag> Kiken { get; } = [];
+
+    /// <summary>
+    /// 選手氏名
+    /// </summary>
+    public ObservableCollection<string> PlayerName { get; } = [];
+
+    /// <summary>
+    /// 所属名
+    /// </summary>
+    public ObservableCollection<string> HomeName { get; } = [];
+
+    /// <summary>
+    /// 個人戦の勝敗
+    /// </summary>
+    public ObservableCollection<Result> LineBoxResult { get; } = [];
+
+    /// <summary>
+    /// 個人戦の勝敗＆次戦
+    /// </summary>
+    public ObservableCollection<Result> LineBoxNext { get; } = [];
+
+    /// <summary>
+    /// 団体戦の勝敗
+    /// </summary>
+    public ObservableCollection<Result> LineGameResult { get; } = [];
+
+    /// <summary>
+    /// 試合クリよけ判定用
+    /// </summary>
+    public ObservableCollection<FreeSpace> LineFreeSpace { get; } = [];
+
+    /// <summary>
+    /// 試合No
+    /// </summary>
+    public ObservableCollection<int> GameNoDisp { get; } = [];
+
+    /// <summary>
+    /// 点数
+    /// </summary>
+    public ObservableCollection<int?> Point { get; } = [];
+
+    #region デザイン用コンストラクタ
+    /// <summary>
+    /// 非推奨：デザイン用コンストラクタ
+    /// </summary>
+    [Obsolete("Designer only", true)]
+    public UcTm16sViewModel()
+    {
+
+        Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
+        HoleName = "テスト会場";
+        GameName = "テスト大会";
+
+        PlayerName.Add("");
+        PlayerName.Add("選手１" + new string((char)0x3000, 1) + "名１");
+        PlayerName.Add("選手２" + new string((char)0x3000, 1) + "名２");
+        PlayerName.Add("選手３" + new string((char)0x3000, 1) + "名３");
+        PlayerName.Add("選手４" + new string((char)0x3000, 1) + "名４");
+        PlayerName.Add("選手５" + new string((char)0x3000, 1) + "名５");
+        PlayerName.Add("選手６" + new string((char)0x3000, 1) + "名６");
+        PlayerName.Add("選手７" + new string((char)0x3000, 1) + "名７");
+        PlayerName.Add("選手８" + new string((char)0x3000, 1) + "名８");
+        PlayerName.Add("選手９" + new string((char)0x3000, 1) + "名９");
+        for (int i = 10; i <= 63; i++)
+        {
+            PlayerName.Add($"選手{i} 名{i}");
+        }
+        HomeName.Add("");
+        for (int i = 1; i <= 32; i++)
+        {
+            HomeName.Add($"所属１２３４５６{i:00}");
+        }
+        HomeName[1] = "所属１２３４５";
+
+        for (int i = 1; i <= 62; i++)
+        {
+            if (i % 2 == 1)
+            {
+                LineBoxResult.Add(Models.Result.Win);
+            }
+            else
+            {
+                LineBoxResult.Add(Models.Result.Lose);
+            }
+        }
+        for (int i = 0; i <= 31; i++)
+        {
+            LineGameResult.Add(Models.Result.Win);
+            GameNoDisp.Add(i);
+            Point.Add(i + 1000);
+        }
+    }
+
+    #endregion
+    /// <summary>
+    /// コンストラクタ
+    /// </summary>
+    /// <param name="log">ログ</param>
+    /// <param name="dialogService">ダイアログサービス</param>
+    /// <param name="tmSelect">選択情報</param>
+    [InjectionConstructor]
+    public UcTm16sViewModel(
+        ILog log, IDialogService dialogService,
+        IBaseSetting baseSetting,
+        IBoxDataMethod boxDataMethod,
+        IPlayerDataMethod playerDataMethod,
+        IGameResultMethod gameResultMethod,
+        ITmSelect tmSelect,
+        ITmPrintMethod tmPrintMethod)
+    {
+        // Dependencies are stored before any data work, because GetGameResult, InitValue and
+        // SetOutputData all read these fields.
+        this.log = log;
+        this.dialogService = dialogService;
+        this.baseSetting = baseSetting;
+        this.gameResultMethod = gameResultMethod;
+        this.boxDataMethod = boxDataMethod;
+        this.playerDataMethod = playerDataMethod;
+        this.TmSelect = tmSelect;
+        this.tmPrintMethod = tmPrintMethod;
+
+        // 非同期で開始してawaitすると
+        // コードビハインドでViewModel(XamlReader.Parse)するとき
+        // 下記メッセージでエラーとなるため、これを回避
+        //System.InvalidOperationException:
+        //'An object or context is expected to be created and marshaled
+        //without external synchronization. Type: System.Object; Context: Any context.'
+        Task.Run(() => GetGameResult()).Wait();
+        // Order matters: the data load must finish before InitValue sizes the slots, and the slots
+        // must exist before SetOutputData fills them by index.
+        InitValue();
+        SetOutputData();
+        // Only a sheet that is not being printed subscribes to selection changes; a print instance
+        // stays fixed at the values from construction.
+        if (TmSelect?.Print == false)
+        {
+            // Removing before adding keeps a single handler attached, so one selection change
+            // never triggers SetOutputData twice.
+            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+        }
+    }
+    /// <summary>
+    /// DBデータ変更によるイベント
+    /// </summary>
+    private void TmSelect_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        // Every property change raises this handler, but the sheet is refilled only while
+        // DispUpdateFlag is set.
+        if (TmSelect.DispUpdateFlag)
+        {
+            SetOutputData();
+        }
+    }
+
+    /// <summary>
+    /// データ取得
+    /// </summary>
+    private void GetGameResult()
+    {
+        try
+        {
+            // Boxes and players are loaded once per instance and passed on to SetOutputData on
+            // every refresh, so later refreshes reuse this snapshot.
+            boxDatas = boxDataMethod.SelectAllData2List();
+            playerDatas = playerDataMethod.SelectAllData2List(false);
+            GameResult = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+                null, null, null, null, null, null, null, null);
+        }
+        catch (SQLiteException e)
+        {
+            // Only SQLite errors are caught; the lists then stay null and SetOutputData receives
+            // nulls.
+            log.Error(e);
+        }
+    }
+
+    /// <summary>
+    /// 初期値設定
+    /// </summary>
+    private void InitValue()
+    {
+
+        GameName = baseSetting.GameName;
+        // A one-day event shows a single date; otherwise both dates are joined with a full-width
+        // tilde, for example "FromDay ～ ToDay".
+        Kaisaibi =
+            baseSetting.FromDay == baseSetting.ToDay
+            ? baseSetting.FromDay.ToString("d", CultureInfo.CurrentCulture)
+            : $"{baseSetting.FromDay:d} ～ {baseSetting.ToDay:d}";
+        HoleName = baseSetting.HoleName;
+        // The null-forgiving cast throws InvalidOperationException when Remaining is null.
+        Remainings = (int)baseSetting.Remaining!;
+        // The remaining count is shown only when it is above 1.
+        RemainingsVisibility = Remainings > 1;
+
+        // 0..31 gives 32 slots each for player names, free-space flags and withdrawal flags.
+        for (int i = 0; i <= 31; i++)
+        {
+            PlayerName.Add("");
+            FreeSpace free = FreeSpace.FreeSpace;
+            LineFreeSpace.Add(free);
+            Kiken.Add(KikenFlag.Normal);
+        }
+
+        // Affiliation slots come from the game format; with HomeNameMax = 4 the loop adds 5
+        // entries, where index 0 is an extra slot.
+        int HomeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int i = 0; i < HomeNameMax + 1; i++)
+        {
+            HomeName.Add("");
+        }
+
+        // 0..30 gives 31 entries, matching the 31 matches of a 32-player single-elimination
+        // bracket.
+        for (int i = 0; i <= 30; i++)
+        {
+            LineBoxResult.Add(Models.Result.NotStart);
+            LineBoxNext.Add(Models.Result.NotStart);
+
+            Point.Add(null);
+        }
+
+        // 16 team-match slots, one result and one number each.
+        for (int i = 0; i <= 15; i++)
+        {
+            LineGameResult.Add(Models.Result.NotStart);
+            GameNoDisp.Add(0);
+        }
+
+    }
+
+    /// <summary>
+    /// 組番号以外の表示値を設定
+    /// ・選手・BOX
+    /// ・団体戦
+    /// </summary>
+    private void SetOutputData()
+    {
+        // 組番号
+        Kumi = TmSelect?.Kumi.ToString(CultureInfo.CurrentCulture);
+        // Only ArgumentNullException is handled here; it is logged and reported in a dialog, and
+        // any other exception passes to the caller.
+        try
+        {
+#pragma warning disable IDE0305 // コレクションの初期化簡素化
+            tmPrintMethod.SetOutputData(
+                                    this.TmSelect,
+                                    baseSetting,
+                                    GameResult,
+                                    PlayerName,
+                                    HomeName,
+                                    Kiken,
+                                    LineBoxResult,
+                                    LineBoxNext,
+                                    LineFreeSpace,
+                                    LineGameResult,
+                                    GameNoDisp,
+                                    Point,
+                                    boxDatas,
+                                    playerDatas);
+        }
+        catch (ArgumentNullException ex)
+        {
+            log.Error(ex);
+            dialogService.ShowMessageErr(Resources.TmPrint_E001);
+        }
+#pragma warning restore IDE0305 // コレクションの初期化簡素化
+    }
+
+    public string GameName { get; set; }
+    public string Kaisaibi { get; set; }
+    public string HoleName { get; set; }
+    private string kumi;
+    public string Kumi { get => kumi; set => SetProperty(ref kumi, value); }
+    public int Remainings { get; set; }
+    public bool RemainingsVisibility { get; set; }
+}

@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data.SQLite;
+using System.Globalization;
+using System.Threading.Tasks;
+
+using log4net;
+
+using Prism.Dialogs;
+using Prism.Mvvm;
+using Prism.Navigation.Regions;
+
+using TMApp.Extentions;
+using TMApp.Models;
+using TMApp.Properties;
+
+using Unity;
+
+namespace TMApp.ViewModels.Reports;
+/// <summary>
+/// 2原紙出力 1ブロック分のViewModel
+/// </summary>
+[RegionMemberLifetime(KeepAlive = false)]
+public class UcTm2sViewModel : BindableBase, ITmExcelBlock
+{
+
+    private readonly IBaseSetting baseSetting;
+
+    private readonly IBoxDataMethod boxDataMethod;
+
+    private readonly IPlayerDataMethod playerDataMethod;
+
+    private readonly ILog log;
+
+    private readonly IDialogService dialogService;
+
+    private readonly IGameResultMethod gameResultMethod;
+
+    /// <summary>
+    /// 全権取得終了後保存用
+    /// ・任意の1回戦までの取得でstatic化する
+    /// </summary>
+    private ObservableCollection<IGameResult> GameResult;
+
+    /// <summary>
+    /// 全BOXデータ
+    /// </summary>
+    private List<IBoxData> boxDatas;
+
+    /// <summary>
+    /// 全選手データ
+    /// </summary>
+    private List<IPlayerData> playerDatas;
+
+    private readonly ITmPrintMethod tmPrintMethod;
+
+    /// <summary>
+    /// 選択情報
+    /// </summary>
+    public ITmSelect TmSelect { get; set; }
+
+    /// <summary>
+    /// 棄権フラグ
+    /// </summary>
+    public ObservableCollection<KikenFlag> Kiken { get; } = [];
+
+    /// <summary>
+    /// 選手氏名
+    /// </summary>
+    public ObservableCollection<string> PlayerName { get; } = [];
+
+    /// <summary>
+    /// 所属名
+    /// </summary>
+    public ObservableCollection<string> HomeName { get; } = [];
+
+    /// <summary>
+    /// 個人戦の勝敗
+    /// ・個人戦枚数「3」
+    /// </summary>
+    public ObservableCollection<Result> LineBoxResult { get; } = [];
+
+    /// <summary>
+    /// 個人戦の次戦
+    /// </summary>
+    public ObservableCollection<Result> LineBoxNext { get; } = [];
+
+    /// <summary>
+    /// 団体戦の勝敗
+    /// ・団体試合の数 2
+    /// </summary>
+    public ObservableCollection<Result> LineGameResult { get; } = [];
+
+    /// <summary>
+    /// 試合クリよけ判定用
+    /// </summary>
+    public ObservableCollection<FreeSpace> LineFreeSpace { get; } = [];
+
+    /// <summary>
+    /// 試合No
+    /// </summary>
+    public ObservableCollection<int> GameNoDisp { get; } = [];
+
+    /// <summary>
+    /// 点数
+    /// </summary>
+    public ObservableCollection<int?> Point { get; } = [];
+
+    #region デザイン用コンストラクタ
+    /// <summary>
+    /// 非推奨：デザイン用コンストラクタ
+    /// </summary>
+    [Obsolete("Designer only", true)]
+    public UcTm2sViewModel()
+    {
+
+        Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
+        HoleName = "テスト会場";
+        GameName = "テスト大会";
+
+        PlayerName.Add("");
+        PlayerName.Add("選手１");
+        PlayerName.Add("選手２" + new string((char)0x3000, 1) + "名２");
+        PlayerName.Add("選手３" + new string((char)0x3000, 1) + "名３");
+        PlayerName.Add("選手４" + new string((char)0x3000, 1) + "名４");
+        PlayerName.Add("選手５" + new string((char)0x3000, 1) + "名５");
+        PlayerName.Add("選手６" + new string((char)0x3000, 1) + "名６");
+        PlayerName.Add("選手７" + new string((char)0x3000, 1) + "名７");
+        PlayerName.Add("選手８" + new string((char)0x3000, 1) + "名８");
+        PlayerName.Add("選手９" + new string((char)0x3000, 1) + "名９");
+        for (int i = 10; i <= 63; i++)
+        {
+            PlayerName.Add($"選手{i} 名{i}");
+        }
+        HomeName.Add("");
+        for (int i = 1; i <= 32; i++)
+        {
+            HomeName.Add($"所属１２３４５６{i:00}");
+        }
+        HomeName[1] = "所属１２３４５";
+
+        for (int i = 1; i <= 62; i++)
+        {
+            if (i % 2 == 1)
+            {
+                LineBoxResult.Add(Models.Result.Win);
+            }
+            else
+            {
+                LineBoxResult.Add(Models.Result.Lose);
+            }
+
+        }
+        for (int i = 0; i <= 31; i++)
+        {
+            LineGameResult.Add(Models.Result.Win);
+            GameNoDisp.Add(i);
+        }
+    }
+
+    #endregion
+    /// <summary>
+    /// コンストラクタ
+    /// </summary>
+    /// <param name="log">ログ</param>
+    /// <param name="dialogService">ダイアログサービス</param>
+    /// <param name="baseSetting">基本情報</param>
+    /// <param name="boxDataMethod">箱データ取得サービス</param>
+    /// <param name="playerDataMethod">プレイヤーデータ取得サービス</param>
+    /// <param name="gameResultMethod">試合結果取得サービス</param>
+    /// <param name="tmSelect">選択情報</param>
+    [InjectionConstructor]
+    public UcTm2sViewModel(
+        ILog log, IDialogService dialogService,
+        IBaseSetting baseSetting,
+        IBoxDataMethod boxDataMethod,
+        IPlayerDataMethod playerDataMethod,
+        IGameResultMethod gameResultMethod,
+        ITmSelect tmSelect,
+        ITmPrintMethod tmPrintMethod)
+    {
+        // Fields are set before any data access, because every later step in construction reads
+        // them.
+        this.log = log;
+        this.dialogService = dialogService;
+        this.baseSetting = baseSetting;
+        this.gameResultMethod = gameResultMethod;
+        this.boxDataMethod = boxDataMethod;
+        this.playerDataMethod = playerDataMethod;
+        this.TmSelect = tmSelect;
+        this.tmPrintMethod = tmPrintMethod;
+
+        // 非同期で開始してawaitすると
+        // コードビハインドでViewModel(XamlReader.Parse)するとき
+        // 下記メッセージでエラーとなるため、これを回避
+        //System.InvalidOperationException:
+        //'An object or context is expected to be created and marshaled
+        //without external synchronization. Type: System.Object; Context: Any context.'
+        Task.Run(() => GetGameResult()).Wait();
+        // Order matters: the load must finish before InitValue, and InitValue must finish before
+        // the index-based fill.
+        InitValue();
+        SetOutputData();
+        // Only non-print instances follow selection changes; a print instance is filled once.
+        if (TmSelect?.Print == false)
+        {
+            // Unsubscribing first prevents a duplicate handler from being attached.
+            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+        }
+    }
+    /// <summary>
+    /// DBデータ変更によるイベント
+    /// </summary>
+    private void TmSelect_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        // Refills happen only while DispUpdateFlag is set; other property changes are ignored.
+        if (TmSelect.DispUpdateFlag)
+        {
+            SetOutputData();
+        }
+    }
+
+    /// <summary>
+    /// 予想結果取得呼び出し
+    /// </summary>
+    private void GetGameResult()
+    {
+        try
+        {
+            boxDatas = boxDataMethod.SelectAllData2List();
+            playerDatas = playerDataMethod.SelectAllData2List(false);
+            GameResult = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+                null, null, null, null, null, null, null, null);
+        }
+        catch (SQLiteException e)
+        {
+            // A SQLite failure is logged only, so the later fill runs with null data.
+            log.Error(e);
+        }
+    }
+
+    /// <summary>
+    /// 初期値設定
+    /// </summary>
+    private void InitValue()
+    {
+
+        GameName = baseSetting.GameName;
+        // A single-day event shows one date; otherwise both dates are formatted with the current
+        // culture and joined with " ～ ".
+        Kaisaibi =
+            baseSetting.FromDay == baseSetting.ToDay
+            ? baseSetting.FromDay.ToString("d", CultureInfo.CurrentCulture)
+            : baseSetting.FromDay.ToString("d", CultureInfo.CurrentCulture) + " ～ "
+            + baseSetting.ToDay.ToString("d", CultureInfo.CurrentCulture);
+        HoleName = baseSetting.HoleName;
+
+        // 0..3 gives 4 player, free-space and withdrawal slots.
+        for (int i = 0; i <= 3; i++)
+        {
+            PlayerName.Add("");
+            FreeSpace free = FreeSpace.FreeSpace;
+            LineFreeSpace.Add(free);
+            Kiken.Add(KikenFlag.Normal);
+        }
+
+        // Affiliation slots equal HomeNameMax + 1; for example 2 gives 3.
+        int HomeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int i = 0; i < HomeNameMax + 1; i++)
+        {
+            HomeName.Add("");
+        }
+
+        // 0..2 gives 3 entries, matching the 3 matches of a 4-player bracket.
+        for (int i = 0; i <= 2; i++)
+        {
+            LineBoxResult.Add(Models.Result.NotStart);
+            LineBoxNext.Add(Models.Result.NotStart);
+            Point.Add(null);
+        }
+
+        // Two team-match slots.
+        for (int i = 0; i <= 1; i++)
+        {
+            LineGameResult.Add(Models.Result.NotStart);
+            GameNoDisp.Add(0);
+        }
+
+    }
+    /// <summary>
+    /// 組番号以外の表示値を設定
+    /// ・選手・BOX
+    /// ・団体戦
+    /// </summary>
+    private void SetOutputData()
+    {
+        // 組番号
+        Kumi = TmSelect?.Kumi.ToString(CultureInfo.CurrentCulture);
+        // Only ArgumentNullException is caught and shown in a dialog; any other exception
+        // propagates.
+        try
+        {
+#pragma warning disable IDE0305 // コレクションの初期化簡素化
+            tmPrintMethod.SetOutputData(
+                                    this.TmSelect,
+                                    baseSetting,
+                                    GameResult,
+                                    PlayerName,
+                                    HomeName,
+                                    Kiken,
+                                    LineBoxResult,
+                                    LineBoxNext,
+                                    LineFreeSpace,
+                                    LineGameResult,
+                                    GameNoDisp,
+                                    Point,
+                                    boxDatas,
+                                    playerDatas);
+        }
+        catch (ArgumentNullException ex)
+        {
+            log.Error(ex);
+            dialogService.ShowMessageErr(Resources.TmPrint_E001);
+        }
+#pragma warning restore IDE0305 // コレクションの初期化簡素化
+    }
+
+    public string GameName { get; set; }
+    public string Kaisaibi { get; set; }
+    public string HoleName { get; set; }
+    private string kumi;
+    public string Kumi { get => kumi; set => SetProperty(ref kumi, value); }
+}

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data.SQLite;
+using System.Threading.Tasks;
+using log4net;
+using Prism.Dialogs;
+using Prism.Mvvm;
+using Prism.Navigation.Regions;
+using TMApp.Extentions;
+using TMApp.Models;
+using Unity;
+
+namespace TMApp.ViewModels.Reports;
+
+/// <summary>
+/// View model for the 32-player bracket sheet; not kept alive in its region, so each navigation
+/// builds a fresh instance and reloads from the database.
+/// </summary>
+[RegionMemberLifetime(KeepAlive = false)]
+public class UcTm32sViewModel : BindableBase, ITmExcelBlock
+{
+    private readonly IBaseSetting baseSetting;
+
+    private readonly IBoxDataMethod boxDataMethod;
+
+    private readonly IPlayerDataMethod playerDataMethod;
+    private readonly ILog log;
+    private readonly IDialogService dialogService;
+    private readonly IGameResultMethod gameResultMethod;
+    private ObservableCollection<IGameResult> GameResult;
+    private List<IBoxData> boxDatas;
+    private List<IPlayerData> playerDatas;
+    private readonly ITmPrintMethod tmPrintMethod;
+
+    public ITmSelect TmSelect { get; set; }
+
+    public ObservableCollection<KikenFlag> Kiken { get; } = new();
+
+    public ObservableCollection<string> PlayerName { get; } = new();
+
+    public ObservableCollection<string> HomeName { get; } = new();
+    public ObservableCollection<Result> LineBoxResult { get; } = new();
+    public ObservableCollection<Result> LineBoxNext { get; } = new();
+    public ObservableCollection<Result> LineGameResult { get; } = new();
+    public ObservableCollection<FreeSpace> LineFreeSpace { get; } = new();
+    public ObservableCollection<int> GameNoDisp { get; } = new();
+
+    public ObservableCollection<int?> Point { get; } = new();
+
+    [Obsolete("Designer only", true)]
+    public UcTm32sViewModel()
+    {
+        // Sample data shown only in the designer; the runtime constructor never uses it.
+        Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
+        HoleName = $"テスト会場";
+        GameName = $"テスト大会";
+
+        PlayerName.Add($"");
+        PlayerName.Add($"選手１　名１");
+        PlayerName.Add($"選手２　名２");
+        PlayerName.Add($"選手３　名３");
+        PlayerName.Add($"選手４　名４");
+        PlayerName.Add($"選手５　名５");
+        PlayerName.Add($"選手６　名６");
+        PlayerName.Add($"選手７　名７");
+        PlayerName.Add($"選手８　名８");
+        PlayerName.Add($"選手９　名９");
+        for (int i = 10; i <= 63; i++)
+        {
+            PlayerName.Add($"選手{i} 名{i}");
+        }
+
+        HomeName.Add("");
+        for (int i = 1; i <= 32; i++)
+        {
+            HomeName.Add($"所属１２３４５６{i:00}");
+        }
+
+        HomeName[1] = "所属１２３４５";
+
+        for (int i = 1; i <= 63; i++)
+        {
+            if (i % 2 == 1)
+            {
+                LineBoxResult.Add(Result.Win);
+            }
+            else
+            {
+                LineBoxResult.Add(Result.Lose);
+            }
+            // Scores start at 1000 so that they are easy to tell from indexes in the designer.
+            Point.Add(i - 1 + 1000);
+        }
+
+        for (int i = 0; i <= 31; i++)
+        {
+            LineGameResult.Add(Result.Win);
+            GameNoDisp.Add(i);
+        }
+    }
+
+    [InjectionConstructor]
+    public UcTm32sViewModel(
+        ILog log
+        , IDialogService dialogService
+        , IBaseSetting baseSetting
+        , IBoxDataMethod boxDataMethod
+        , IPlayerDataMethod playerDataMethod
+        , IGameResultMethod gameResultMethod
+        , ITmSelect tmSelect
+        , ITmPrintMethod tmPrintMethod
+        )
+    {
+        this.log = log;
+        this.dialogService = dialogService;
+        this.baseSetting = baseSetting;
+        this.gameResultMethod = gameResultMethod;
+        this.boxDataMethod = boxDataMethod;
+        this.playerDataMethod = playerDataMethod;
+        TmSelect = tmSelect;
+        this.tmPrintMethod = tmPrintMethod;
+        // Loading runs on a worker thread but is waited on, so the collections below are only
+        // filled after box, player and result data are in memory.
+        Task.Run(GetGameResult).Wait();
+        // Must run before SetOutputData: the print method receives these collections already sized
+        // with blank slots.
+        InitValue();
+        SetOutputData();
+
+        // Only the on-screen copy follows the selection; a print instance keeps the data it was
+        // built with. Removing before adding keeps the handler from being attached twice.
+        if (TmSelect?.Print == false)
+        {
+            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+        }
+    }
+
+    private void TmSelect_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        // Any property change on TmSelect raises this, so the flag decides whether the sheet is
+        // rebuilt.
+        if (TmSelect.DispUpdateFlag)
+        {
+            SetOutputData();
+        }
+    }
+
+    private void GetGameResult()
+    {
+        try
+        {
+            boxDatas = boxDataMethod.SelectAllData2List();
+            playerDatas = playerDataMethod.SelectAllData2List(false);
+            GameResult = gameResultMethod.GetGameResult(GetGameType.All
+                , boxDatas
+                , playerDatas, null, null, null, null, null, null, null, null);
+        }
+        catch (SQLiteException ex)
+        {
+            log.Error(ex);
+        }
+    }
+
+    private void InitValue()
+    {
+        GameName = baseSetting.GameName;
+        Kaisaibi = (baseSetting.FromDay == baseSetting.ToDay)
+            ? baseSetting.FromDay.ToString("d")
+            : $"{baseSetting.FromDay:d} ～ {baseSetting.ToDay:d}";
+        HoleName = baseSetting.HoleName;
+        // Remaining is nullable and read with Value, so an unset value throws here.
+        Remainings = baseSetting.Remaining.Value;
+        // The remaining count is shown only when more than one player is left.
+        RemainingsVisibility = (Remainings > 1);
+
+        // 名前
+        for (int index = 0; index <= 63; index++)
+        {
+            PlayerName.Add($"");
+            var freeSpace = FreeSpace.FreeSpace;
+            LineFreeSpace.Add(freeSpace);
+
+            Kiken.Add(KikenFlag.Normal);
+        }
+
+        // Affiliation slots are sized by the current game format, one more than its entry so that
+        // index 0 can stay unused as in the designer data.
+        var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int index = 0; index < num + 1; index++)
+        {
+            HomeName.Add($"");
+        }
+
+        // 63 match lines, one per match of a 32-player knockout (32 minus 1, plus the spare index
+        // 0 slot pattern used for names).
+        for (int i = 0; i <= 62; i++)
+        {
+            LineBoxResult.Add(Result.NotStart);
+            LineBoxNext.Add(Result.NotStart);
+            Point.Add(null);
+        }
+
+        // 32 first-round result and game-number slots.
+        for (int i = 0; i <= 31; i++)
+        {
+            LineGameResult.Add(Result.NotStart);
+            GameNoDisp.Add(0);
+        }
+    }
+
+    private void SetOutputData()
+    {
+        // Kumi is refreshed on every rebuild so the header follows the selected group.
+        Kumi = TmSelect?.Kumi.ToString();
+        try
+        {
+            tmPrintMethod.SetOutputData(TmSelect
+                , baseSetting
+                , GameResult
+                , PlayerName
+                , HomeName
+                , Kiken
+                , LineBoxResult
+                , LineBoxNext
+                , LineFreeSpace
+                , LineGameResult
+                , GameNoDisp
+                , Point
+                , boxDatas
+                , playerDatas
+                );
+        }
+        catch (ArgumentNullException exception)
+        {
+            log.Error(exception);
+            dialogService.ShowMessageErr(Properties.Resources.TmPrint_E001);
+        }
+    }
+
+    public string GameName { get; set; }
+    public string Kaisaibi { get; set; }
+    public string HoleName { get; set; }
+
+    private string kumi;
+    public string Kumi
+    {
+        get => kumi;
+        set => SetProperty(ref kumi, value);
+    }
+
+    /// <summary>
+    /// 残り人数
+    /// </summary>
+    public int Remainings { get; set; }
+    public bool RemainingsVisibility { get; set; }
+}

@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data.SQLite;
+using System.Threading.Tasks;
+using log4net;
+using Prism.Dialogs;
+using Prism.Mvvm;
+using Prism.Navigation.Regions;
+using TMApp.Extentions;
+using TMApp.Models;
+using Unity;
+
+namespace TMApp.ViewModels.Reports;
+
+/// <summary>
+/// View model for the 4-player bracket sheet; not kept alive, so each navigation reloads from the
+/// database.
+/// </summary>
+[RegionMemberLifetime(KeepAlive = false)]
+public class UcTm4sViewModel : BindableBase, ITmExcelBlock
+{
+    private readonly IBaseSetting baseSetting;
+
+    private readonly IBoxDataMethod boxDataMethod;
+
+    private readonly IPlayerDataMethod playerDataMethod;
+    private readonly ILog log;
+    private readonly IDialogService dialogService;
+    private readonly IGameResultMethod gameResultMethod;
+    private ObservableCollection<IGameResult> GameResult;
+    private List<IBoxData> boxDatas;
+    private List<IPlayerData> playerDatas;
+    private readonly ITmPrintMethod tmPrintMethod;
+
+    public ITmSelect TmSelect { get; set; }
+
+    public ObservableCollection<KikenFlag> Kiken { get; } = new();
+
+    public ObservableCollection<string> PlayerName { get; } = new();
+
+    public ObservableCollection<string> HomeName { get; } = new();
+    public ObservableCollection<Result> LineBoxResult { get; } = new();
+    public ObservableCollection<Result> LineBoxNext { get; } = new();
+    public ObservableCollection<Result> LineGameResult { get; } = new();
+    public ObservableCollection<FreeSpace> LineFreeSpace { get; } = new();
+    public ObservableCollection<int> GameNoDisp { get; } = new();
+
+    public ObservableCollection<int?> Point { get; } = new();
+
+    [Obsolete("Designer only", true)]
+    public UcTm4sViewModel()
+    {
+        // Designer-only sample data; larger than the 4-player sheet needs so every binding shows
+        // something.
+        Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
+        HoleName = $"テスト会場";
+        GameName = $"テスト大会";
+
+        PlayerName.Add($"");
+        PlayerName.Add($"選手１　名１");
+        PlayerName.Add($"選手２　名２");
+        PlayerName.Add($"選手３　名３");
+        PlayerName.Add($"選手４　名４");
+        PlayerName.Add($"選手５　名５");
+        PlayerName.Add($"選手６　名６");
+
+        HomeName.Add("");
+        for (int i = 1; i <= 32; i++)
+        {
+            HomeName.Add($"所属１２３４５６{i:00}");
+        }
+
+        HomeName[1] = "所属１２３４５";
+
+        for (int i = 1; i <= 62; i++)
+        {
+            if (i % 2 == 1)
+            {
+                LineBoxResult.Add(Result.Win);
+            }
+            else
+            {
+                LineBoxResult.Add(Result.Lose);
+            }
+        }
+
+        for (int i = 0; i <= 31; i++)
+        {
+            LineGameResult.Add(Result.Win);
+            GameNoDisp.Add(i);
+        }
+
+        Point.Add(1000);
+        Point.Add(1001);
+        Point.Add(1002);
+        Point.Add(1003);
+        Point.Add(1004);
+        Point.Add(1005);
+        Point.Add(1006);
+    }
+
+    [InjectionConstructor]
+    public UcTm4sViewModel(
+        ILog log
+        , IDialogService dialogService
+        , IBaseSetting baseSetting
+        , IBoxDataMethod boxDataMethod
+        , IPlayerDataMethod playerDataMethod
+        , IGameResultMethod gameResultMethod
+        , ITmSelect tmSelect
+        , ITmPrintMethod tmPrintMethod
+        )
+    {
+        this.log = log;
+        this.dialogService = dialogService;
+        this.baseSetting = baseSetting;
+        this.gameResultMethod = gameResultMethod;
+        this.boxDataMethod = boxDataMethod;
+        this.playerDataMethod = playerDataMethod;
+        TmSelect = tmSelect;
+        this.tmPrintMethod = tmPrintMethod;
+        // Waits for the database load so InitValue and SetOutputData see box, player and result
+        // lists.
+        Task.Run(GetGameResult).Wait();
+        // Must run before SetOutputData, which fills the blank slots created here.
+        InitValue();
+        SetOutputData();
+
+        // Only the screen instance follows group changes; printing keeps its data. Unsubscribing
+        // first prevents a double subscription.
+        if (TmSelect?.Print == false)
+        {
+            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+        }
+    }
+
+    private void TmSelect_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        // Ignores property changes that do not ask for a display update.
+        if (TmSelect.DispUpdateFlag)
+        {
+            SetOutputData();
+        }
+    }
+
+    private void GetGameResult()
+    {
+        try
+        {
+            boxDatas = boxDataMethod.SelectAllData2List();
+            playerDatas = playerDataMethod.SelectAllData2List(false);
+            GameResult = gameResultMethod.GetGameResult(GetGameType.All
+                , boxDatas
+                , playerDatas, null, null, null, null, null, null, null, null);
+        }
+        catch (SQLiteException ex)
+        {
+            log.Error(ex);
+        }
+    }
+
+    private void InitValue()
+    {
+        GameName = baseSetting.GameName;
+        Kaisaibi = (baseSetting.FromDay == baseSetting.ToDay)
+            ? baseSetting.FromDay.ToString("d")
+            : $"{baseSetting.FromDay:d} ～ {baseSetting.ToDay:d}";
+        HoleName = baseSetting.HoleName;
+        // Remaining is nullable; Value throws if it is not set.
+        Remainings = baseSetting.Remaining.Value;
+        RemainingsVisibility = (Remainings > 1);
+
+        // 名前
+        for (int index = 0; index <= 7; index++)
+        {
+            PlayerName.Add($"");
+            var freeSpace = FreeSpace.FreeSpace;
+            LineFreeSpace.Add(freeSpace);
+
+            Kiken.Add(KikenFlag.Normal);
+        }
+
+        // Affiliation slots depend on the game format, with one extra so index 0 is left blank.
+        var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int index = 0; index < num + 1; index++)
+        {
+            HomeName.Add($"");
+        }
+
+        // Seven match lines for the 4-player tree.
+        for (int i = 0; i <= 6; i++)
+        {
+            LineBoxResult.Add(Result.NotStart);
+            LineBoxNext.Add(Result.NotStart);
+            Point.Add(null);
+        }
+
+        // Four first-round result and game-number slots.
+        for (int i = 0; i <= 3; i++)
+        {
+            LineGameResult.Add(Result.NotStart);
+            GameNoDisp.Add(0);
+        }
+
+    }
+
+    private void SetOutputData()
+    {
+        // The group label is set on each rebuild so it matches the current selection.
+        Kumi = TmSelect?.Kumi.ToString();
+        try
+        {
+            tmPrintMethod.SetOutputData(TmSelect
+                , baseSetting
+                , GameResult
+                , PlayerName
+                , HomeName
+                , Kiken
+                , LineBoxResult
+                , LineBoxNext
+                , LineFreeSpace
+                , LineGameResult
+                , GameNoDisp
+                , Point
+                , boxDatas
+                , playerDatas
+                );
+        }
+        catch (ArgumentNullException exception)
+        {
+            log.Error(exception);
+            dialogService.ShowMessageErr(Properties.Resources.TmPrint_E001);
+        }
+    }
+
+
+    public string GameName { get; set; }
+    public string Kaisaibi { get; set; }
+    public string HoleName { get; set; }
+
+    private string kumi;
+    public string Kumi
+    {
+        get => kumi;
+        set => SetProperty(ref kumi, value);
+    }
+
+    /// <summary>
+    /// 残り人数
+    /// </summary>
+    public int Remainings { get; set; }
+    public bool RemainingsVisibility { get; set; }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace TMApp.Views.Reports;
+
+public partial class UcTm16w : UserControl
+{
+    /// <summary>
+    /// Layout lives entirely in XAML; InitializeComponent builds it.
+    /// </summary>
+    public UcTm16w() { InitializeComponent(); }
+}

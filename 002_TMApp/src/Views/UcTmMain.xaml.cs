@@ -1,0 +1,21 @@
+/*
+ * Code-behind for the main tournament view; its only work is loading the XAML layout in the
+ * constructor.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using TMApp.ViewModels;
+
+namespace TMApp.Views
+{
+    /// <summary>
+    /// UcTmMain.xaml の相互作用ロジック
+    /// </summary>
+    public partial class UcTmMain : UserControl
+    {
+        public UcTmMain()
+        {
+            InitializeComponent();
+        }
+    }
+}
