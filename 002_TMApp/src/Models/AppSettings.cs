@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.ApplicationServices;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

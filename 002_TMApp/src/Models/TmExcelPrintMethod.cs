@@ -269,7 +269,7 @@ namespace TMApp.Models
                 //タイトル
                 dialog.Title = Resources.SaveExcelFileDialog_Title;
 
-                if (dialog.ShowDialog() != CommonFileDialogResult.Ok)
+                if (dialog.ShowDialog() != CommonFileDialogResult.OK)
                 {
                     // An empty string signals a cancel, and ExcelPrint treats an empty path as
                     // nothing to do.
