@@ -9,8 +9,6 @@ using TMApp.Models.Database;
 using TMApp.Extentions;
 using TMApp.ViewModels;
 using TMApp.Behaviors;
-using SpeakCtrlRpcLibrary;
-using TMApp.Controls;
 
 namespace TMApp.Models
 {

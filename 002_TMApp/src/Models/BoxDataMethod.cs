@@ -216,7 +216,7 @@ namespace TMApp.Models
             // フリースペース設定
             int freeSpace = (int)FreeSpace.NotFreeSpace;
             // 棄権フラグ
-            int kikenFlag = (int)KikenFlag.NotKiken;
+            int kikenFlag = (int)KikenFlag.Normal;
             // 該当選手なし
             int playerNo = Consts.PlayerNotSet;
 

@@ -41,13 +41,13 @@ namespace TMApp.Models
 
         #region 漢字氏名
         /// <summary>
-        /// A box that is not FreeSpace.Player shows the fixed bye label, so PlayerData is only read
+        /// A box that is not FreeSpace.NotFreeSpace shows the fixed bye label, so PlayerData is only read
         /// for a player box; BoxData must be set first or this throws.
         /// </summary>
         public string PlayerNameKanji
         {
             get {
-                return BoxData.FreeSpace == FreeSpace.Player ?
+                return BoxData.FreeSpace == FreeSpace.NotFreeSpace ?
                     PlayerData.KanjiSei + " " + PlayerData.KanjiMei :
                     "（不戦枠）";
             }

@@ -148,10 +148,10 @@ public class GameResultMethod : MethodBase, IGameResultMethod
             switch (type)
             {
                 case GetGameType.Yotei:
-                    // Yotei uses "<=" so that every status up to GameReady counts as scheduled. It
-                    // does not match only GameReady.
+                    // Yotei uses "<=" so that every status up to PrintCard counts as scheduled. It
+                    // does not match only PrintCard.
                     sbWhere.AppendLine("  and Status <= @Status");
-                    statusVal = (int)GameStatus.GameReady;
+                    statusVal = (int)GameStatus.PrintCard;
                     break;
                 case GetGameType.Running:
                     sbWhere.AppendLine("  and Status == @Status");
@@ -268,9 +268,9 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                 if (gameInfos_GameMatch.Winners >= yusyoKai)
                 {
                     // 番を優先設定の場合
-                    if (baseSetting.GameMatchOrder == GameMatchOrderStatus.Ban)
+                    if (baseSetting.GameMatchOrder == GameMatchOrderPriority.GameNumber)
                     {
-                        // In Ban order, the group loop runs inside each game number. With 2 groups
+                        // In GameNumber order, the group loop runs inside each game number. With 2 groups
                         // and games 1 and 2, the display order is 1-1, 2-1, 1-2, 2-2.
                         foreach (var gameInfos_GameNumber in gameInfos_GameMatch.GameNumber)
                         {
@@ -464,9 +464,9 @@ public class GameResultMethod : MethodBase, IGameResultMethod
         }
         else
         {
-            if (BaseSetting.UseClass == UseClassStatus.NotUse)
+            if (BaseSetting.UseClass == UseClassStatus.Use)
             {
-                // Without classes, the side that reached its rank's point total wins. Otherwise
+                // With classes, the side that reached its rank's point total wins. Otherwise
                 // side 2 wins, even if neither side reached it.
                 if (gameResultDtls[0].PlayerData.PlayerLank.Point == gameResultDtls[0].Point)
                 {
@@ -481,7 +481,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
             }
             else
             {
-                // classありの場合、得点の高い方が勝ち
+                // classなしの場合、得点の高い方が勝ち
                 if (gameResultDtls[0].Point > gameResultDtls[1].Point)
                 {
                     winPlayer = gameResultDtls[0];
@@ -585,6 +585,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
             if (winPlayer.PlayerData.LoseCount == 0 && losePlayer.PlayerData.LoseCount == 2)
             {
                 IBoxData freeSpaceBox = container.Resolve<IBoxData>();
+                freeSpaceBox.Kumi = setWinBox.Kumi;
                 freeSpaceBox.BoxNo = setWinBox.NextLoseBoxNo;
                 freeSpaceBox.FreeSpace = FreeSpace.FreeSpace;
                 BoxDataMethod.SaveValue(freeSpaceBox);

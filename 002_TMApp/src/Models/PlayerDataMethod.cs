@@ -147,8 +147,8 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             wkPlayerData.UseClass = BaseSetting.UseClass;
             wkPlayerData = reader.DataReaderConverter(wkPlayerData);
 
-            // With playoffSelect, players whose Playoff value is None are left out.
-            if (playoffSelect && (PlayoffStatus)Enum.ToObject(typeof(PlayoffStatus), wkPlayerData.Playoff) == PlayoffStatus.None)
+            // With playoffSelect, players whose Playoff value is No are left out.
+            if (playoffSelect && (PlayoffStatus)Enum.ToObject(typeof(PlayoffStatus), wkPlayerData.Playoff) == PlayoffStatus.No)
             {
                 continue;
             }
@@ -508,7 +508,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         var random = new Random((int)DateTime.Now.Ticks);
         // Only open, non-bye positions count; the list is shuffled so the fill order differs on
         // every run as well as the player pick.
-        var notUsedBoxs = boxDatas.Where(x => x.FreeSpace == FreeSpaceType.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet).ToList().Shuffle();
+        var notUsedBoxs = boxDatas.Where(x => x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet).ToList().Shuffle();
 
         try
         {
@@ -568,7 +568,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             val.HomeName = $"{Consts.TmAppTempHomeName}_{idx:D4}";
         }
 
-        var noneBoxDatas = boxDatas.Where(x => x.FreeSpace == FreeSpaceType.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet).ToList();
+        var noneBoxDatas = boxDatas.Where(x => x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet).ToList();
 
         // Already placed players are added so the grouping also sees club mates who sit in the
         // bracket; only numbers in selectPlayers are placed below.
@@ -964,8 +964,8 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             sql.AppendLine("  set Kumi = null ,");
             sql.AppendLine("      KumiOfNumber = null,");
             sql.AppendLine("      LoseCount = 0,");
-            sql.AppendLine($"      WinFlag = {(int)WinFlagType.NotLose},");
-            sql.AppendLine($"      Playoff = {(int)PlayoffStatus.None}");
+            sql.AppendLine($"      WinFlag = {(int)WinFlagType.Invalid},");
+            sql.AppendLine($"      Playoff = {(int)PlayoffStatus.No}");
             this.dbConnection.ExecQuery(sql.ToString());
             this.log.Info("Cleaning End.");
         }
@@ -985,14 +985,14 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         {
             var sql = new StringBuilder(256);
             sql.AppendLine($"update {tableName}");
-            // Only players with LoseLower2 are marked for the playoff; all others are reset to 0.
+            // Only players whose WinFlag is Win (still in play) are marked for the playoff; all others are reset to 0.
             sql.AppendLine("  set Playoff = case when WinFlag = @WinFlag then @PlayoffYes");
             sql.AppendLine("                     else 0");
             sql.AppendLine("                end");
             var parameters = new SQLiteParameter[]
             {
-                new SQLiteParameter("@WinFlag", (int)WinFlagType.LoseLower2),
-                new SQLiteParameter("@PlayoffYes", (int)PlayoffStatus.Exists),
+                new SQLiteParameter("@WinFlag", (int)WinFlagType.Win),
+                new SQLiteParameter("@PlayoffYes", (int)PlayoffStatus.Yes),
                 new SQLiteParameter("@PlayoffNo", System.Data.DbType.AnsiString)
             };
             this.dbConnection.ExecQuery(sql.ToString(), parameters);

@@ -500,8 +500,3 @@ public class UcResultListViewModel : BindableBase {
         return true;
     }
 }
-
-public class KumiList {
-    public string KumiName { get; set; }
-    public string Kumi { get; set; }
-}

@@ -20,8 +20,8 @@ namespace TMApp.Models.Database {
     SQLiteDataReader SelectData(string sql, SQLiteParameter[] parameters);
     int ExecQuery(string sql);
     int ExecQuery(string sql, SQLiteParameter[] parameters);
-    (bool, string) DbCreate(string path, string createTable);
-    (bool, string) DbAlter(string alterTable);
+    (bool Result, string Message) DbCreate(string path, string createTable);
+    (bool Result, string Message) DbAlter(string alterTable);
 
     /// <summary>
     /// Transaction calls must pair with Commit or RollBack on the same connection.

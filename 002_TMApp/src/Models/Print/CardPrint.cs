@@ -57,7 +57,7 @@ namespace TMApp.Models.Print
 				viewToPrint.PageOrientation = System.Printing.PageOrientation.Landscape;
 				// The card layout that shows the player class is used only when classes are
 				// enabled.
-				viewToPrint.PrintViewClassName = BaseSetting.UseClass == UseClass.Use ? "TMApp.Views.UcVsCardUseClass" : "TMApp.Views.UcVsCard";
+				viewToPrint.PrintViewClassName = BaseSetting.UseClass == UseClassStatus.Use ? "TMApp.Views.UcVsCardUseClass" : "TMApp.Views.UcVsCard";
 				viewToPrint.PrintVsCard();
 				Log.Info("===> 対戦カード印刷処理　終了");
 			}

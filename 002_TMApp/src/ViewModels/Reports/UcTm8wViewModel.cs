@@ -11,7 +11,6 @@ using TMApp;
 using TMApp.Models;
 
 using log4net;
-using Prism.Events;
 using System.Threading.Tasks;
 using System.Linq;
 using TMApp.Extentions;
