@@ -165,13 +165,28 @@ namespace Prism.Dialogs
             if (view.DataContext is not IDialogAware viewModel)
                 throw new InvalidOperationException($"The view model of the dialog '{name}' must implement IDialogAware.");
 
-            var window = (IDialogWindow)container.Resolve(typeof(IDialogWindow));
+            // A close asked for while the dialog opens ends it before any window is made.
+            IDialogWindow window = null;
+            IDialogResult closedEarly = null;
             SetRequestClose(viewModel, new DialogCloseListener(result =>
             {
+                if (window == null)
+                {
+                    closedEarly = result ?? new DialogResult();
+                    return;
+                }
                 window.Result = result;
                 window.Close();
             }));
+            viewModel.OnDialogOpened(parameters ?? new DialogParameters());
+            if (closedEarly != null)
+            {
+                viewModel.OnDialogClosed();
+                callback?.Invoke(closedEarly);
+                return;
+            }
 
+            window = (IDialogWindow)container.Resolve(typeof(IDialogWindow));
             CancelEventHandler closing = (s, e) => e.Cancel = !viewModel.CanCloseDialog();
             window.Closing += closing;
             window.Closed += (s, e) =>
@@ -183,14 +198,6 @@ namespace Prism.Dialogs
                 window.DataContext = null;
                 callback?.Invoke(result);
             };
-
-            RoutedEventHandler loaded = null;
-            loaded = (s, e) =>
-            {
-                window.Loaded -= loaded;
-                viewModel.OnDialogOpened(parameters ?? new DialogParameters());
-            };
-            window.Loaded += loaded;
             window.Content = view;
             window.DataContext = viewModel;
             var owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(x => x.IsActive)

@@ -24,5 +24,13 @@ namespace SpeakCtrl.Models
         /// 音声スタイルを表す値を取得または設定します。
         /// </summary>
         public int VoiceVoxSpeakerStyleIdx { get; set; }
+
+        /// <summary>
+        /// インスタンスのクローン（新しいインスタンスとしてコピー）する。
+        /// </summary>
+        public SpeakCtrlSetting Clone()
+        {
+            return (SpeakCtrlSetting)MemberwiseClone();
+        }
     }
 }

@@ -1,8 +1,8 @@
 /*
  * Groups the standby and game-start call settings under one pattern name. Initialize, run by Unity
  * after injection, resolves a separate SpeakCtrlSetting for each call type from the container.
- * Clone makes a shallow copy through MemberwiseClone. The copy shares the same StandbyCall and
- * GameStartCall objects, so editing them through the clone also changes the original.
+ * Clone copies the pattern together with its StandbyCall and GameStartCall, so editing the clone
+ * leaves the original as it was.
  */
 using Prism.Ioc;
 using Unity;
@@ -64,7 +64,10 @@ namespace SpeakCtrl.Models
         public ISpeakCtrlSettings Clone()
         {
             // クローンインスタンス生成
-            return (ISpeakCtrlSettings)MemberwiseClone();
+            var clone = (SpeakCtrlSettings)MemberwiseClone();
+            clone.StandbyCall = StandbyCall.Clone();
+            clone.GameStartCall = GameStartCall.Clone();
+            return clone;
         }
     }
 }

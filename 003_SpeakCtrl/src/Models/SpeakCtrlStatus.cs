@@ -269,7 +269,7 @@ namespace SpeakCtrl.Models
             SpeakStatus = SpeakStatusType.Run;
 
             // Voicetextの場合
-            if (VoiceSpeakers.Count == 0 || VoiceType == VoiceType.Voicetext)
+            if (VoiceSpeakers.Count == 0 || VoiceType == VoiceType.Windows)
             {
                 // Voicetextの発声処理
                 await SpeechPlayer.PlayAsync(Wording, "+10%", "+10%");

@@ -13,7 +13,6 @@ using NAudio.Wave;
 
 using Prism.Commands;
 using Prism.Dialogs;
-using Prism.Events;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation.Regions;
@@ -865,6 +864,10 @@ namespace SpeakCtrl.ViewModels
 
             var settingsStandby = speakCtrlSettings[PatternSelectIdx].StandbyCall;
             var settingsGameStart = speakCtrlSettings[PatternSelectIdx].GameStartCall;
+            // The style indexes are kept first: setting a speaker refills its style list, which
+            // writes over the pattern's style index before it would be read below.
+            var standbyStyleIdx = settingsStandby.VoiceVoxSpeakerStyleIdx;
+            var gameStartStyleIdx = settingsGameStart.VoiceVoxSpeakerStyleIdx;
 
             // Each assignment goes through a write-through setter, so it also writes the same
             // value back into the same pattern. PatternSelectIdx must already be final at this
@@ -872,12 +875,12 @@ namespace SpeakCtrl.ViewModels
             SpeakStandby = settingsStandby.TextFormat;
             VoiceTypeStandbay = settingsStandby.VoiceType;
             VoiceSpeakerStandbyIdx = settingsStandby.VoiceVoxSpeakerIdx;
-            VoiceSpeakerStandbyStyleIdx = settingsStandby.VoiceVoxSpeakerStyleIdx;
+            VoiceSpeakerStandbyStyleIdx = standbyStyleIdx;
 
             SpeakGameStart = settingsGameStart.TextFormat;
             VoiceTypeGameStart = settingsGameStart.VoiceType;
             VoiceSpeakerGameStartIdx = settingsGameStart.VoiceVoxSpeakerIdx;
-            VoiceSpeakerGameStartStyleIdx = settingsGameStart.VoiceVoxSpeakerStyleIdx;
+            VoiceSpeakerGameStartStyleIdx = gameStartStyleIdx;
         }
 
 
