@@ -8,8 +8,12 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Unity;
 using SpeakCtrl;
+using StepbarUserControl.Models;
 using TMApp.Models;
+using TMApp.Models.Database;
+using TMApp.Models.Print;
 using TMApp.Views;
+using TMApp.Views.Dialogs;
 
 namespace TMApp;
 
@@ -18,6 +22,81 @@ public partial class App : PrismApplication
     protected override Window CreateShell()
     {
         return Container.Resolve<MainWindow>();
+    }
+
+    /// <summary>
+    /// 画面、ダイアログ、モデルの登録。共有する状態はシングルトン、データ項目は解決ごとに新規。
+    /// </summary>
+    protected override void RegisterTypes(IContainerRegistry containerRegistry)
+    {
+        // アプリ名はアセンブリの製品名
+        Consts.AppName = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>()?.Product;
+        Directory.CreateDirectory(Consts.LocalAppDirPath());
+        var log = GetLogger();
+        ReadTournamentInfo();
+
+        containerRegistry.RegisterInstance(log);
+        containerRegistry.RegisterInstance(appArgs);
+        containerRegistry.RegisterInstance(ReadSettings(log));
+        containerRegistry.RegisterInstance(TournamentInfo);
+        containerRegistry.RegisterInstance(new ObservableCollection<IStepItem>
+        {
+            new StepItem { Title = "ファイル" },
+            new StepItem { Title = "設定" },
+            new StepItem { Title = "試合開始" },
+            new StepItem { Title = "試合状況" },
+        });
+        containerRegistry.RegisterInstance<IAppStatus>(new AppStatus { AppName = Consts.AppName });
+        containerRegistry.RegisterInstance<IDbCommon>(new DbCommon
+        {
+            UserId = TournamentInfo.DbInfo.UserId,
+            Passwd = TournamentInfo.DbInfo.Passwd,
+        });
+
+        containerRegistry.RegisterSingleton<IBaseSetting, BaseSetting>();
+        containerRegistry.RegisterSingleton<IDbConnection, DbConnection>();
+        containerRegistry.RegisterSingleton<IGameResultMethod, GameResultMethod>();
+        containerRegistry.RegisterSingleton<IPlayerDataSync, PlayerDataSync>();
+        containerRegistry.RegisterSingleton<ITmSelect, TmSelect>();
+        containerRegistry.RegisterSingleton<IGameResultSync, GameResultSync>();
+        containerRegistry.RegisterSingleton<IAppStatusMethod, AppStatusMethod>();
+        containerRegistry.RegisterSingleton<IBaseSettingMethod, BaseSettingMethod>();
+        containerRegistry.RegisterSingleton<IDbVersionMethod, DbVersionMethod>();
+        containerRegistry.RegisterSingleton<IBoxDataMethod, BoxDataMethod>();
+        containerRegistry.RegisterSingleton<IPlayerDataMethod, PlayerDataMethod>();
+        containerRegistry.RegisterSingleton<IPlayerLankMethod, PlayerLankMethod>();
+        containerRegistry.RegisterSingleton<ILicenseMethod, LicenseMethod>();
+        containerRegistry.RegisterSingleton<ICardPrint, CardPrint>();
+        containerRegistry.RegisterSingleton<ITmPrintMethod, TmPrintMethod>();
+
+        containerRegistry.Register<IPlayerData, PlayerData>();
+        containerRegistry.Register<IBoxData, BoxData>();
+        containerRegistry.Register<IPlayerLank, PlayerLank>();
+        containerRegistry.Register<IGameResult, GameResult>();
+        containerRegistry.Register<IGameResultDtl, GameResultDtl>();
+        containerRegistry.Register<IW1BoxData, W1BoxData>();
+        containerRegistry.Register<ITmExcelPrintMethod, TmExcelPrintMethod>();
+        containerRegistry.Register<ITmExcelParam, TmExcelParam>();
+        containerRegistry.Register<ITmExcelProperty, TmExcelProperty>();
+        containerRegistry.Register<IViewToPrint, ViewToPrint>();
+
+        containerRegistry.RegisterForNavigation<UcBlank>();
+        containerRegistry.RegisterForNavigation<UcBaseSetting>();
+        containerRegistry.RegisterForNavigation<UcPlayerList>();
+        containerRegistry.RegisterForNavigation<UcMatchProgressCardFormatList>();
+        containerRegistry.RegisterForNavigation<UcResultList>();
+        containerRegistry.RegisterForNavigation<UcTmMain>();
+
+        containerRegistry.RegisterDialogWindow<CustomDialogWindow>();
+        containerRegistry.RegisterDialog<UcMessage>();
+        containerRegistry.RegisterDialog<UcRunning>();
+        containerRegistry.RegisterDialog<UcLicense>();
+        containerRegistry.RegisterDialog<UcPlayerSelect>();
+        containerRegistry.RegisterDialog<UcPlayerAutoPositionSelect>();
+        containerRegistry.RegisterDialog<UcPlayerReLocation>();
+        containerRegistry.RegisterDialog<UcPlayerInfoCardFormatItemDetail>();
+        containerRegistry.RegisterDialog<UcMatchProgressCardFormatItemDetail>();
+        containerRegistry.RegisterDialog<UcResultCardFormatItemDetail>();
     }
 
     protected override void OnExit(ExitEventArgs e)

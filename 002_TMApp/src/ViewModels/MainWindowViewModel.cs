@@ -25,7 +25,6 @@ using TMApp.Models.Database;
 using TMApp.Models.Print;
 using TMApp.Properties;
 using TMApp.Views;
-using TMApp.Views.Controls;
 using Unity;
 
 namespace TMApp.ViewModels
@@ -390,42 +389,42 @@ namespace TMApp.ViewModels
         {
             // StepbarUserControlの状態を更新
             Steps.ToList().ForEach(
-                x => { x.State = StepStateType.Unused; }
+                x => { x.State = StepStateType.Pending; }
                 );
 
             // 1:ファイル設定
-            Steps[0].State = StepStateType.ContentInput;
+            Steps[0].State = StepStateType.Active;
 
             // ファイルが設定されていない場合は、規定動作
             if (StringExtentions.IsNullOrEmpty(AppStatus.DataSource)) return;
 
             // [ファイル]⇒"編集中"
-            Steps[0].State = StepStateType.InfoInputNow;
+            Steps[0].State = StepStateType.Completed;
 
             // [設定]⇒"入力開始！"
             if (AppStatus.Settings == Consts.SettingNO)
             {
                 // Settings are not finished, so the game-start step and later steps stay Unused.
-                Steps[1].State = StepStateType.ContentInput;
+                Steps[1].State = StepStateType.Active;
                 return;
             }
 
             // [設定]⇒"編集中"
-            Steps[1].State = StepStateType.InfoInputNow;
+            Steps[1].State = StepStateType.Completed;
 
             // [試合開始]⇒"入力開始！"
             if (AppStatus.GameStart == Consts.NotGameStart)
             {
                 // Play has not started, so the progress step stays Unused.
-                Steps[2].State = StepStateType.ContentInput;
+                Steps[2].State = StepStateType.Active;
                 return;
             }
 
             // [試合開始]⇒"編集中"
-            Steps[2].State = StepStateType.InfoInputNow;
+            Steps[2].State = StepStateType.Completed;
 
             // [試合状況]⇒"編集中"
-            Steps[3].State = StepStateType.InfoInputNow;
+            Steps[3].State = StepStateType.Completed;
 
         }
         #endregion
@@ -794,7 +793,7 @@ namespace TMApp.ViewModels
             // without a player. PlayerNo 0 means empty.
             foreach (var x in BoxDataMethod.GetW1BoxDataSelect())
             {
-                if (x.FreeSpace == ComputedType.NotUse && x.PlayerNo == 0)
+                if (x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == 0)
                 {
                     exists = true;
                     break;
@@ -1339,7 +1338,7 @@ namespace TMApp.ViewModels
             {
                 Log.Info("印刷ボタン　コマンド実行");
                 AppStatus.PrintPreview = true;
-                CardPrint.CardPrintStart();
+                CardPrint.CardPrintStart(null);
             }
             catch (Exception)
             {

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using TMApp.Extentions;
-using TMApp.Member;
 using TMApp.Models;
 using TMApp.Properties;
 using TMApp.Views.Dialogs;

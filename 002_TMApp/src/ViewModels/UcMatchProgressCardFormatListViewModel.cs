@@ -367,7 +367,7 @@ namespace TMApp.ViewModels
         return;
       }
 
-      SpeakStart(SpeakType.SpeakStandyCall, actionTargetCard);
+      SpeakStart(SpeakType.StandBy, actionTargetCard);
     }
 
     /// <summary>
@@ -379,25 +379,25 @@ namespace TMApp.ViewModels
       Log.MethodStart("SpeakStart");
       var speaksetting = SpeakCtrlSettingsMethod.GetVoiceInfo(Consts.LocalAppDirPath(),
         SpeakPatternNamesIndex,
-        speakType == SpeakType.SpeakStandyCall ?
-        SpeakWordType.StandByCall :
-        SpeakWordType.Normal);
+        speakType == SpeakType.StandBy ?
+        SpeakWordType.StandBy :
+        SpeakWordType.GameStart);
 
       var item = new SpeakCtrlRpcService.SpeakItem
       {
-        SpeakType = (speakType == SpeakType.SpeakStandyCall ?
-             SpeakCtrlRpcService.SpeakType.StandByCall : SpeakCtrlRpcService.SpeakType.Normal),
+        SpeakType = (speakType == SpeakType.StandBy ?
+             SpeakCtrlRpcService.SpeakType.StandBy : SpeakCtrlRpcService.SpeakType.GameStart),
         GameNo = selectResult.GameNoDisp,
         Place = selectResult.TableNo ?? "",
         PlaceName = BaseSetting.PlaceName,
         Wording = speaksetting.TextFormat,
-        VoiceType = speaksetting.VoiceType,
+        VoiceType = (SpeakCtrlRpcService.VoiceType)speaksetting.VoiceType,
         VoiceSpeakerIdx = speaksetting.VoiceVoxSpeakerIdx,
         VoiceSpeakerStyleIdx = speaksetting.VoiceVoxSpeakerStyleIdx
       };
       // The empty-table check applies only to the game-start announcement. Standby calls may go
       // out with an empty place.
-      if (speakType == SpeakType.SpeakGameStart && string.IsNullOrEmpty(item.Place))
+      if (speakType == SpeakType.GameStart && string.IsNullOrEmpty(item.Place))
       {
         // 試合開始案内時は場内番号が空白はエラー
         DialogService.ShowMessageExclamation(Properties.Resources.AutoSpeakNullPlaceError.Format(BaseSetting.TablePrefix));
@@ -479,7 +479,7 @@ namespace TMApp.ViewModels
     {
       Log.MethodStart("GameStartSpeakCommand");
 
-      SpeakStart(SpeakType.SpeakGameStart, actionTargetCard);
+      SpeakStart(SpeakType.GameStart, actionTargetCard);
     }
 
     /// <summary>
@@ -513,7 +513,7 @@ namespace TMApp.ViewModels
             {
               // SpeakStart is not awaited, so the status change and save below go ahead without
               // waiting for the announcement or its error dialog.
-              SpeakStart(SpeakType.SpeakGameStart, actionTargetCard);
+              SpeakStart(SpeakType.GameStart, actionTargetCard);
             }
           }
           // 通常試合開始時

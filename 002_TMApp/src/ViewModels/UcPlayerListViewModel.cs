@@ -222,7 +222,7 @@ namespace TMApp.ViewModels
                         Log.Info($"inputMode : {inputMode}");
                         Log.Info($"modeType : {modeType}");
 
-                        if (inputMode == InputModeType.AddOrRevice)
+                        if (inputMode == InputModeType.Update)
                         {
                             // 新規モードの場合には最大値の次を設定する
                             if (modeType == DisplayModeType.New)
@@ -455,9 +455,9 @@ namespace TMApp.ViewModels
         private void BoxAutoSet()
         {
             // 指定した自動配置の方法で実施
-            if (autoPositionType == AutoPositionType.AcrossHome)
+            if (autoPositionType == AutoPositionType.Individual)
             {
-                // AcrossHome uses BoxAutoSet; every other type uses BoxAutoSetHome.
+                // Individual uses BoxAutoSet; every other type uses BoxAutoSetHome.
                 PlayerDataMethod.BoxAutoSet(PlayerDatas, BoxDatas, selectPlayers);
             }
             else

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using Prism.Ioc;
 using TMApp.Models;
-using TMApp.Utils;
 using TMApp.ViewModels;
 
 namespace TMApp.Views;

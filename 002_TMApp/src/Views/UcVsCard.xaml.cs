@@ -2,9 +2,9 @@
  * Code-behind for a match card view; the constructor only loads its XAML layout and adds no
  * behavior.
  */
+using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
-using static TMApp.ViewModels.MenuViewModel;
 
 namespace TMApp.Views
 {
@@ -13,6 +13,9 @@ namespace TMApp.Views
     /// </summary>
     public partial class UcVsCard : UserControl
     {
+        /// <summary>
+        /// Code-behind only loads the XAML; all behaviour is in the markup and bindings.
+        /// </summary>
         public UcVsCard()
         {
             InitializeComponent();

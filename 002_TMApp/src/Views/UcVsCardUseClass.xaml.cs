@@ -2,9 +2,9 @@
  * Code-behind for a second match card view; the constructor loads its XAML layout and nothing else
  * runs here.
  */
+using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
-using static TMApp.ViewModels.MenuViewModel;
 
 namespace TMApp.Views
 {
@@ -13,6 +13,9 @@ namespace TMApp.Views
     /// </summary>
     public partial class UcVsCardUseClass : UserControl
     {
+        /// <summary>
+        /// Code-behind only loads the XAML; every behaviour lives in the markup and its bindings.
+        /// </summary>
         public UcVsCardUseClass()
         {
             InitializeComponent();

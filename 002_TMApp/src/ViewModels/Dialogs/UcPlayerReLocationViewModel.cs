@@ -330,7 +330,7 @@ namespace TMApp.ViewModels.Dialogs
                 return;
             }
 
-            if (targetBoxData.FreeSpace != FreeSpace.OK)
+            if (targetBoxData.FreeSpace != FreeSpace.NotFreeSpace)
             {
                 return;
             }

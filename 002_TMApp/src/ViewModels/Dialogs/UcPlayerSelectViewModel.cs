@@ -426,7 +426,7 @@ namespace TMApp.ViewModels.Dialogs
                     // Open slots are the non-free-space entries with no player yet. For example, 8
                     // slots with 2 free spaces and 3 players already placed gives SelectMax = 3.
                     // With no open slots, SelectMax is 0 and every selection is rejected on OK.
-                    SelectMax = boxdata.Count(x => x.FreeSpace == FreeSpaceOrKiken.No && x.PlayerNo == Consts.PlayerNotSet);
+                    SelectMax = boxdata.Count(x => x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet);
 
                     // 組合せに表示済の選手を除く
                     foreach (var box in boxdata.Where(x => x.PlayerNo != Consts.PlayerNotSet))
