@@ -32,6 +32,8 @@ public partial class App : PrismApplication
         // アプリ名はアセンブリの製品名
         Consts.AppName = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>()?.Product;
         Directory.CreateDirectory(Consts.LocalAppDirPath());
+        log4net.Config.XmlConfigurator.Configure(log4net.LogManager.GetRepository(Assembly.GetEntryAssembly()),
+            new FileInfo(Path.Combine(AppContext.BaseDirectory, "TM-APP_log4net.xml")));
         var log = GetLogger();
         ReadTournamentInfo();
 
@@ -207,6 +209,16 @@ public partial class App : PrismApplication
         if (e.Args.Length >= 2)
         {
             appArgs.StartType = e.Args[1];
+        }
+
+        // 音声再生サービスの起動（TM-APP がなくなると自ら終了する）
+        try
+        {
+            System.Diagnostics.Process.Start(Path.Combine(AppContext.BaseDirectory, SpeakCtrlRpc.Models.Consts.ProcPath));
+        }
+        catch (System.ComponentModel.Win32Exception ex)
+        {
+            GetLogger().Error(ex);
         }
     }
     /// <summary>

@@ -1299,6 +1299,7 @@ namespace TMApp.ViewModels
             }
             // The newest file always goes to index 0.
             AppSettings.UsedFiles.FilePath.Insert(0, savePath);
+            FilePathList = new ObservableCollection<string>(AppSettings.UsedFiles.FilePath);
         }
 
         #endregion
