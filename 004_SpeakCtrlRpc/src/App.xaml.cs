@@ -11,6 +11,7 @@ using log4net.Repository.Hierarchy;
 using SpeakCtrl;
 using SpeakCtrlRpc.Models;
 using SpeakCtrlRpc.Views;
+using TMApp.Views.Dialogs;
 
 namespace SpeakCtrlRpc
 {
@@ -25,6 +26,18 @@ namespace SpeakCtrlRpc
         /// </summary>
         private readonly System.Threading.Mutex mutex = new(false, "SpeakCtrlRpc");
         private bool residentStartup;
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance(GetLogger());
+            // The Startup handler has run by now, so the resident flag is known.
+            containerRegistry.RegisterInstance<IServerSync>(new ServerSync { ResidentStartup = residentStartup });
+            // IVoicevoxEngineService, which the main window's view model injects, is SpeakCtrlModule's
+            // shared instance: modules register before the shell is made.
+            containerRegistry.RegisterSingleton<SpeakCtrlService>();
+            containerRegistry.RegisterDialogWindow<CustomDialogWindow>();
+            containerRegistry.RegisterDialog<UcMessage>();
+        }
 
         protected override Window CreateShell()
         {

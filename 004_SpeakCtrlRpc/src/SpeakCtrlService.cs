@@ -31,8 +31,8 @@ namespace SpeakCtrlRpc
             var speakCtrlSync = Container.Resolve<ISpeakCtrlSync>();
             try
             {
-                // Any speak type other than Game is mapped to Console.
-                speakCtrlSync.SpeakType = request.SpeakType == SpeakCtrlRpcService.SpeakType.Game ? SpeakCtrl.Models.SpeakType.Game : SpeakCtrl.Models.SpeakType.Console;
+                // Any speak type other than GameStart is mapped to StandBy.
+                speakCtrlSync.SpeakType = request.SpeakType == SpeakCtrlRpcService.SpeakType.GameStart ? SpeakCtrl.Models.SpeakType.GameStart : SpeakCtrl.Models.SpeakType.StandBy;
                 speakCtrlSync.GameNo = request.GameNo;
 
                 speakCtrlSync.Item.Place = request.Place;
@@ -48,7 +48,7 @@ namespace SpeakCtrlRpc
                     speakCtrlSync.Item.LastName[i] = request.LastName[i];
                 }
 
-                speakCtrlSync.VoiceType = request.VoiceType;
+                speakCtrlSync.VoiceType = request.VoiceType == SpeakCtrlRpcService.VoiceType.VoiceVox ? SpeakCtrl.Models.VoiceType.VoiceVox : SpeakCtrl.Models.VoiceType.Windows;
                 speakCtrlSync.VoiceVoxSpeakerIdx = request.VoiceSpeakerIdx;
                 speakCtrlSync.VoiceVoxSpeakerStyleIdx = request.VoiceSpeakerStyleIdx; 
 

@@ -1,4 +1,5 @@
 using SpeakCtrlRpc.Models;
+using SpeakCtrlRpc.ViewModels;
 using System.Windows;
 
 namespace SpeakCtrlRpc.Views
@@ -11,6 +12,18 @@ namespace SpeakCtrlRpc.Views
         public MainWindow()
         {
             InitializeComponent();
+            // ServerShutDown が true になったら、このウィンドウを渡して終了処理を開始する
+            DataContextChanged += (o, e) =>
+            {
+                if (e.NewValue is MainWindowViewModel vm)
+                {
+                    vm.ServerSync.PropertyChanged += (s, a) =>
+                    {
+                        if (a.PropertyName == nameof(IServerSync.ServerShutDown) && vm.ServerSync.ServerShutDown)
+                            vm.WindowCloseStart.Execute(this);
+                    };
+                }
+            };
         }
         /// <summary>
         /// Explicit implementation so the view model can close the window through ICloseable

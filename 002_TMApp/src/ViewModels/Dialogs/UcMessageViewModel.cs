@@ -3,7 +3,6 @@ using log4net.Plugin;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Dialogs;
-using TMApp.Models;
 
 namespace TMApp.ViewModels.Dialogs
 {
