@@ -398,9 +398,10 @@ public class GameResultMethod : MethodBase, IGameResultMethod
         {
             ExecQuery(sb.ToString(), sqlParam);
 
-            // The bracket only moves on when the saved status is GameEnd. Saving any other status
+            // The bracket only moves on when the saved status is GameEnd, and not for a correction
+            // (訂正) of a finished match whose bracket has already moved. Saving any other status
             // only updates the row.
-            if (gameResult.Status == GameStatus.GameEnd)
+            if (gameResult.Status == GameStatus.GameEnd && !teiseiFlag)
             {
                 // 勝敗記録及び次試合ボックス設定
                 NextBoxSet(gameResult);

@@ -128,7 +128,12 @@ namespace TMApp.ViewModels
       set { SetProperty(ref _tablePrefix, value); }
     }
 
-    public bool ClassVisibility { get; set; }
+    private bool _classVisibility;
+    public bool ClassVisibility
+    {
+      get { return _classVisibility; }
+      set { SetProperty(ref _classVisibility, value); }
+    }
 
 
 

@@ -133,7 +133,15 @@ public class UcResultListViewModel : BindableBase {
     /// <summary>
     /// 実施クラス使用判定プロパティ
     /// </summary>
-    public bool IsClassVisible { get; set; }
+    private bool isClassVisible;
+
+    /// <summary>
+    /// 実施クラス使用判定プロパティ
+    /// </summary>
+    public bool IsClassVisible {
+        get => isClassVisible;
+        set => SetProperty(ref isClassVisible, value);
+    }
 
     /// <summary>
     /// 終了試合数
@@ -489,13 +497,22 @@ public class UcResultListViewModel : BindableBase {
             // A winner change is saved only while the follow-on matches still allow cancellation.
             if(GameResultMethod.TorikeshiCheck(
                         gameResult.Kumi, boxData.NextWinGameNo, boxData.NextLoseGameNo)) {
+                // The former loser's loss is taken back, as a cancel does, before the bracket
+                // moves on with the new winner.
+                foreach(var dtl in gameResult.GameResultDtls.Where(d =>
+                            d.BoxData.Result == Models.Result.Lose && d.BoxData.FreeSpace == FreeSpace.NotFreeSpace)) {
+                    dtl.PlayerData.LoseCount--;
+                    dtl.PlayerData.WinFlag = WinFlagType.Win;
+                    PlayerDataMethod.SaveValue(dtl.PlayerData);
+                }
                 GameResultMethod.SaveValue(gameResult, false);
             } else {
                 DialogService.ShowMessageErr(message: Resources.ResultEndPointChangeError);
                 return false;
             }
         } else {
-            GameResultMethod.SaveValue(gameResult, false);
+            // Only the points change: the bracket has already moved on with this winner.
+            GameResultMethod.SaveValue(gameResult, true);
         }
         return true;
     }

@@ -22,6 +22,10 @@ namespace TMApp.Views
         }
 
         // マウスのドラッグ開始地点を覚えておく
+        /// <summary>
+        /// Press position in window coordinates, set on button down and compared on button up to
+        /// tell a click from a drag.
+        /// </summary>
         private Point _startPoint;
 
         private void PlayerRow_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -54,6 +58,9 @@ namespace TMApp.Views
             }
         }
 
+        /// <summary>
+        /// Runs after a binding transfer so auto-width columns refit to the new content.
+        /// </summary>
         private void ListView_TargetUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
         {
             var listView = sender as System.Windows.Controls.ListView;

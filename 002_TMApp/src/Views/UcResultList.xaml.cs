@@ -21,6 +21,10 @@ namespace TMApp.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Refits auto-width columns after a binding update; a width of 0 is treated like auto here
+        /// too.
+        /// </summary>
         private void AutoFitColumns(object sender, System.Windows.Data.DataTransferEventArgs e)
         {
             var listView = sender as System.Windows.Controls.ListView;

@@ -217,9 +217,8 @@ namespace TMApp.ViewModels.Dialogs
         /// </summary>
         private bool CanExecuteSaveCommand()
         {
-            // This reads PlayerData without a null check, so PlayerData must be passed when the
-            // dialog opens before the command is evaluated.
-            return this.PlayerData.HasErrors == false;
+            // The button binds before OnDialogOpened passes PlayerData; until then Save is off.
+            return this.PlayerData?.HasErrors == false;
         }
 
 
@@ -264,7 +263,7 @@ namespace TMApp.ViewModels.Dialogs
             // Delete is allowed when play has not started, or when play has started but this
             // player's box is not yet set. The button is not re-queried when these values change,
             // only when WPF requeries it.
-            return (this.AppStatus.GameStart != Consts.GameStart) || (this.PlayerData.BoxSetOK == false);
+            return (this.AppStatus.GameStart != Consts.GameStart) || (this.PlayerData?.BoxSetOK == false);
         }
 
         #endregion
@@ -328,6 +327,9 @@ namespace TMApp.ViewModels.Dialogs
                 // Validation runs right away so that HasErrors is already correct when Save first
                 // checks whether it can run.
                 this.PlayerData.ValidateProperties();
+                // The buttons were queried before PlayerData was passed.
+                this.SaveCommand.RaiseCanExecuteChanged();
+                this.DeleteCommand.RaiseCanExecuteChanged();
                 this.Log.Info($"{nameof(this.PlayerData)} : {this.PlayerData}");
             }
             if (parameters.ContainsKey(nameof(this.TablePrefix)))
@@ -353,6 +355,9 @@ namespace TMApp.ViewModels.Dialogs
         {
             Log4netExtentions.MethodStart(this.Log, nameof(PlayerData_PropertyChanged));
             // Only Save depends on PlayerData errors, so only Save is re-evaluated; Delete is not.
+            // A setter raises PropertyChanged before it validates, so the errors are brought up to
+            // date first.
+            this.PlayerData.ValidateProperties();
             this.SaveCommand.RaiseCanExecuteChanged();
         }
 

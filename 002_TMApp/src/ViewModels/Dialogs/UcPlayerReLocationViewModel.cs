@@ -324,7 +324,7 @@ namespace TMApp.ViewModels.Dialogs
         {
             Log4netExtentions.MethodStart(this.Log);
 
-            // Leaving Effects unset rejects the drop; only a box with FreeSpace.OK accepts it.
+            // Leaving Effects unset rejects the drop; only a box with FreeSpace.NotFreeSpace accepts it.
             if (dropInfo.TargetItem is not IBoxData targetBoxData)
             {
                 return;

@@ -209,7 +209,8 @@ namespace TMApp.ViewModels.Dialogs
         /// コマンド:取消し
         /// </summary>
         public DelegateCommand TorikeshiCommand =>
-            torikeshiCommand ?? (torikeshiCommand = new DelegateCommand(ExecuteTorikeshiCommand, CanExecuteTorikeshiCommand));
+            torikeshiCommand ?? (torikeshiCommand = new DelegateCommand(ExecuteTorikeshiCommand, CanExecuteTorikeshiCommand)
+                .ObservesProperty(() => GameResult));
 
         /// <summary>
         /// コマンド:主審選択
@@ -245,7 +246,8 @@ namespace TMApp.ViewModels.Dialogs
         /// </summary>
         private bool CanExecuteSaveCommand()
         {
-            if (GameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken))
+            // The buttons ask before OnDialogOpened has set GameResult.
+            if (GameResult == null || GameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken))
             {
                 return false;
             }
@@ -284,6 +286,7 @@ namespace TMApp.ViewModels.Dialogs
         private bool CanExecuteTorikeshiCommand()
         {
             // 次のゲームを参照して、予約結果（Running, PointEntered, Finished, FloorChange）でないこと
+            if (GameResult == null) return false;
             var boxdata = GameResult.GameResultDtls[0].BoxData;
             return GameResultMethod.TorikeshiCheck(GameResult.Kumi, boxdata.NextWinGameNo, boxdata.NextLoseGameNo);
         }

@@ -1,0 +1,78 @@
+using System.Collections.ObjectModel;
+using TMApp.Models;
+using Xunit;
+
+namespace Tests.TMApp;
+
+/// <summary>
+/// The match-progress jobs' own rules: the automatic referee after a match ends, and when a card
+/// may be announced.
+/// </summary>
+public class MatchProgressTests
+{
+    /// <summary>
+    /// As "試合終了" does with the automatic referee on: the loser of the ended match referees the
+    /// first upcoming match without table or referee that does not involve them, at the same table.
+    /// </summary>
+    [Fact]
+    public void AfterAMatchEndsItsLoserRefereesTheNextFreeMatchAtTheSameTable()
+    {
+        using var host = TournamentPlay.Host();
+        TournamentPlay.Settings(host, "4S", 1);
+        TournamentPlay.AddPlayers(host, 4);
+        TournamentPlay.Place(host);
+        var upcoming = new ObservableCollection<IGameResult>(TournamentPlay.Games(host, GetGameType.Yotei));
+        var ended = upcoming[0];
+        ended.TableNo = "2";
+
+        TournamentPlay.Play(host, ended, 0);
+        host.Get<IGameResultMethod>().AutoSetReferee(ended, upcoming);
+
+        var next = TournamentPlay.Games(host, GetGameType.Yotei).Single(g => g.GameNo == upcoming[1].GameNo);
+        Assert.Equal(ended.GameResultDtls[1].PlayerNameKanji, next.RefereeName);
+        Assert.Equal("2", next.TableNo);
+    }
+
+    /// <summary>
+    /// A standby call needs two real players who have not withdrawn; a game-start announcement
+    /// needs the table as well.
+    /// </summary>
+    [Fact]
+    public void AGameStartIsAnnouncedOnlyWithATableAndNoWithdrawnSide()
+    {
+        using var host = TournamentPlay.Host();
+        TournamentPlay.Settings(host, "2S", 1);
+        TournamentPlay.AddPlayers(host, 2);
+        TournamentPlay.Place(host);
+        var card = (GameResult)TournamentPlay.Games(host, GetGameType.Yotei).Single();
+
+        Assert.True(card.AutoSpeakCommand.CanExecute(GetGameType.Yotei));
+        Assert.False(card.AutoSpeakCommand.CanExecute(GetGameType.Running));
+        card.TableNo = "1";
+        Assert.True(card.AutoSpeakCommand.CanExecute(GetGameType.Running));
+        card.GameResultDtls[1].BoxData.KikenFlag = KikenFlag.Kiken;
+        Assert.False(card.AutoSpeakCommand.CanExecute(GetGameType.Yotei));
+    }
+    /// <summary>
+    /// Correcting a finished match's points (訂正) saves the points without moving the bracket
+    /// again, so its loser keeps a single loss.
+    /// </summary>
+    [Fact]
+    public void CorrectingAFinishedMatchsPointsCountsNoSecondLoss()
+    {
+        using var host = TournamentPlay.Host();
+        TournamentPlay.Settings(host, "8W", 1);
+        TournamentPlay.AddPlayers(host, 8);
+        TournamentPlay.Place(host);
+        var match = TournamentPlay.Games(host, GetGameType.Yotei)[0];
+        TournamentPlay.Play(host, match, 0);
+
+        var finished = TournamentPlay.Games(host, GetGameType.End).Single().DeepCloneResult();
+        finished.GameResultDtls[1].Point = 2;
+        host.Get<IGameResultMethod>().SaveValue(finished, true);
+
+        var corrected = TournamentPlay.Games(host, GetGameType.End).Single();
+        Assert.Equal(2, corrected.GameResultDtls[1].Point);
+        Assert.Equal(1, host.Get<IPlayerDataMethod>().GetPlayerData(corrected.GameResultDtls[1].PlayerData.PlayerNo).LoseCount);
+    }
+}
