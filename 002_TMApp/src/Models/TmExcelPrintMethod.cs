@@ -240,8 +240,8 @@ namespace TMApp.Models
         {
 
             //実行ファイルパスを取得
-            string app = System.Environment.ProcessPath;
-            string? ap = Path.GetDirectoryName(app);
+            // The program's folder, where the build copies Resources; the process may be the dotnet host.
+            string ap = AppContext.BaseDirectory;
             Log.Info("実行ファイルパス：" + ap);
 
             // The template file name is built from the game format; for example "8S" gives
