@@ -1,5 +1,5 @@
 // The view models written without using lines (UcResultList, UcTmMain, UcVsCard[UseClass],
-// ViewModelCleanupBehavior) take these.
+// ViewModelCleanupBehavior, the older grid screens' view models) take these.
 global using System.Collections.ObjectModel;
 global using System.Windows;
 global using log4net;
@@ -19,3 +19,4 @@ global using TMApp.Models.Print;
 global using TMApp.Views.Dialogs;
 global using PageMediaSizeName = System.Printing.PageMediaSizeName;
 global using PageOrientation = System.Printing.PageOrientation;
+global using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;

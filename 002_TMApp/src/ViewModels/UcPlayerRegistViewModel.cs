@@ -708,7 +708,7 @@ namespace TMApp.ViewModels
         /// </summary>
         private void BoxAutoSet()
         {
-            if (this.autoPositionType == AutoPositionType.Normal)
+            if (this.autoPositionType == AutoPositionType.Individual)
             {
                 PlayerDataMethod.BoxAutoSet(PlayerDatas, BoxDatas, this.selectPlayers);
             }

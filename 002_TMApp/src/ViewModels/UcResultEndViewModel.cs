@@ -185,7 +185,7 @@ public class UcResultEndViewModel : BindableBase
         {
             // Shows the wait cursor. The finally block clears it whether the load succeeds or
             // throws.
-            Consts.CursorsWait();
+            Consts.CursorsWait(true);
 
             // The database reads run on the thread pool, and ConfigureAwait(true) resumes the
             // method on the UI context. GameResult and EndGameCount are assigned inside the
@@ -244,7 +244,7 @@ public class UcResultEndViewModel : BindableBase
                     // A losing side that is not a free space has its loss taken back before the
                     // result is reset. For example, LoseCount 1 becomes 0, WinFlag becomes Win,
                     // and the player is saved.
-                    if (result.BoxData.Result == Result.Lose && result.BoxData.FreeSpace == FreeSpaceStatus.None)
+                    if (result.BoxData.Result == Result.Lose && result.BoxData.FreeSpace == FreeSpace.NotFreeSpace)
                     {
                         var playerData = result.PlayerData;
                         playerData.LoseCount--;

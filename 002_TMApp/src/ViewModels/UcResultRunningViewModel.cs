@@ -249,7 +249,7 @@ public class UcResultRunningViewModel : BindableBase
         try
         {
             // Shows the wait cursor. The finally block always clears it.
-            Consts.CursorsWait();
+            Consts.CursorsWait(true);
 
             await Task.Run(() =>
             {
@@ -311,7 +311,7 @@ public class UcResultRunningViewModel : BindableBase
     {
         try
         {
-            Consts.CursorsWait();
+            Consts.CursorsWait(true);
             // temp is assigned inside the worker and read after the await.
             var temp = new ObservableCollection<IGameResult>();
 
@@ -477,17 +477,17 @@ public class UcResultRunningViewModel : BindableBase
     private void AutoSpeak()
     {
         // Voice settings are read from the local app directory for the chosen pattern index, using
-        // SpeakWordType.PlayerName.
-        var voiceInfo = SpeakCtrlSettingsMethod.GetVoiceInfo(Consts.LocalAppDirPath(), SpeakPatternNamesIndex, SpeakWordType.PlayerName);
+        // SpeakWordType.GameStart.
+        var voiceInfo = SpeakCtrlSettingsMethod.GetVoiceInfo(Consts.LocalAppDirPath(), SpeakPatternNamesIndex, SpeakWordType.GameStart);
 
         var item = new SpeakItem
         {
-            SpeakType = SpeakType.GameCall,
+            SpeakType = SpeakCtrlRpcService.SpeakType.GameStart,
             GameNo = selectGameResult.GameNoDisp,
-            Place = SelectGameResult.TableNo,
+            Place = SelectGameResult.TableNo ?? "",
             PlaceName = BaseSetting.PlaceName,
             Wording = voiceInfo.TextFormat,
-            VoiceType = voiceInfo.VoiceType,
+            VoiceType = (SpeakCtrlRpcService.VoiceType)voiceInfo.VoiceType,
             VoiceSpeakerIdx = voiceInfo.VoiceVoxSpeakerIdx,
             VoiceSpeakerStyleIdx = voiceInfo.VoiceVoxSpeakerStyleIdx
         };
@@ -526,7 +526,7 @@ public class UcResultRunningViewModel : BindableBase
             // A new channel to localhost port 55001 is opened on every call, and AddSpeak blocks
             // this thread until it replies. Only RpcException is caught.
             var channel = new Channel("localhost", 55001, ChannelCredentials.Insecure);
-            var client = new SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
+            var client = new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
 
             var resp = client.AddSpeak(item);
             Log.Info($"SpeakCtrlRpcService AddSpeak Call rtn : {resp.ReturnCode}");

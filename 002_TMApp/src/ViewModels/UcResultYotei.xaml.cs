@@ -210,9 +210,9 @@ namespace TMApp.ViewModels
         /// </summary>
         public static bool GameResultFilter(object obj)
         {
-            // Keeps rows whose Status is at or below GameStatus.Game in enum order; objects that
+            // Keeps rows whose Status is at or below GameStatus.GameStart in enum order; objects that
             // are not IGameResult are always excluded.
-            return obj is IGameResult result ? result.Status <= GameStatus.Game : false;
+            return obj is IGameResult result ? result.Status <= GameStatus.GameStart : false;
         }
         #endregion
 
@@ -363,13 +363,13 @@ namespace TMApp.ViewModels
 
             // Skips the call when either side is a usable, non-forfeited box whose player number
             // is 0.
-            if (SelectGameResult.GameResultDtls.Any(p => p.BoxData.FreeSpace == FreeSpace.UseAble
-                && p.BoxData.KikenFlag == KikenFlag.NoKiken && p.PlayerData.PlayerNo == 0))
+            if (SelectGameResult.GameResultDtls.Any(p => p.BoxData.FreeSpace == FreeSpace.NotFreeSpace
+                && p.BoxData.KikenFlag == KikenFlag.Normal && p.PlayerData.PlayerNo == 0))
                 return;
 
             // Fire and forget: the command returns at once, and only RpcException is handled
             // inside SpeakStart.
-            _ = SpeakStart(SpeakCtrl.Models.SpeakType.SpeakTypeCall);
+            _ = SpeakStart(SpeakCtrl.Models.SpeakType.StandBy);
         }
 
         /// <summary>
@@ -383,27 +383,27 @@ namespace TMApp.ViewModels
             SpeakCtrlRpcService.SpeakItem item;
             var info = SpeakCtrlSettingsMethod.GetVoiceInfo(Consts.LocalAppDirPath(),
                 speakPatternNamesIndex,
-                speakType == SpeakCtrl.Models.SpeakType.SpeakTypeCall ? SpeakCtrl.Methods.SpeakWordType.SpeakWordTypeCall :
-                        SpeakCtrl.Methods.SpeakWordType.SpeakWordTypeStart);
+                speakType == SpeakCtrl.Models.SpeakType.StandBy ? SpeakCtrl.Methods.SpeakWordType.StandBy :
+                        SpeakCtrl.Methods.SpeakWordType.GameStart);
 
             // Protobuf string setters reject null, which is why TableNo falls back to an empty
             // string.
             item = new SpeakCtrlRpcService.SpeakItem()
             {
-                SpeakType = (speakType == SpeakCtrl.Models.SpeakType.SpeakTypeCall) ? 
-                SpeakCtrlRpcService.SpeakType.Call : SpeakCtrlRpcService.SpeakType.Start,
+                SpeakType = (speakType == SpeakCtrl.Models.SpeakType.StandBy) ? 
+                SpeakCtrlRpcService.SpeakType.StandBy : SpeakCtrlRpcService.SpeakType.GameStart,
                 GameNo = selectGameResult.GameNoDisp,
                 Place = SelectGameResult.TableNo ?? "",
                 PlaceName = BaseSetting.PlaceName,
                 Wording = info.TextFormat,
-                VoiceType = info.VoiceType,
+                VoiceType = (SpeakCtrlRpcService.VoiceType)info.VoiceType,
                 VoiceSpeakerIdx = info.VoiceVoxSpeakerIdx,
                 VoiceSpeakerStyleIdx = info.VoiceVoxSpeakerStyleIdx,
             };
 
             // Only start announcements need a place; a call announcement may go out without a
             // table number.
-            if (speakType == SpeakCtrl.Models.SpeakType.SpeakTypeStart)
+            if (speakType == SpeakCtrl.Models.SpeakType.GameStart)
             {
                 if (string.IsNullOrEmpty(item.Place))
                 {
@@ -534,7 +534,7 @@ namespace TMApp.ViewModels
                         else
                         {
                             //音声告知
-                            _ = SpeakStart(SpeakCtrl.Models.SpeakType.SpeakTypeStart);
+                            _ = SpeakStart(SpeakCtrl.Models.SpeakType.GameStart);
                         }
                     }
 
@@ -550,7 +550,7 @@ namespace TMApp.ViewModels
                     SelectGameResult.Status = GameStatus.GameEnd;
                     foreach (var g in SelectGameResult.GameResultDtls)
                     {
-                        if (g.BoxData.FreeSpace == FreeSpace.UseAble && g.BoxData.KikenFlag == KikenFlag.NoKiken)
+                        if (g.BoxData.FreeSpace == FreeSpace.NotFreeSpace && g.BoxData.KikenFlag == KikenFlag.Normal)
                             g.Point = BaseSetting.UseClass == UseClassStatus.Use ?
                                 g.PlayerData.PlayerLank.Point : 1;
                         else
@@ -691,7 +691,7 @@ namespace TMApp.ViewModels
                 var boxData = SelectGameResult.GameResultDtls[idx].BoxData;
                 // Toggles the flag: NoKiken becomes Kiken, and any other value becomes NoKiken.
                 // The grid row itself is not saved here, only the box.
-                boxData.KikenFlag = SelectGameResult.GameResultDtls[idx].BoxData.KikenFlag == KikenFlag.NoKiken ? KikenFlag.Kiken : KikenFlag.NoKiken;
+                boxData.KikenFlag = SelectGameResult.GameResultDtls[idx].BoxData.KikenFlag == KikenFlag.Normal ? KikenFlag.Kiken : KikenFlag.Normal;
 
                 /*  BOXデータ保存  */
                 BoxDataMethod.SaveValue(boxData);
@@ -759,7 +759,7 @@ namespace TMApp.ViewModels
             // ShowDialog is modal, so the callback has already set ret when the next lines read
             // it; a null ret means no result came back.
             Prism.Dialogs.IDialogResult ret = null;
-            DialogService.ShowDialog(nameof(Views.UcPlayerSelect), clpar, r => ret = r);
+            DialogService.ShowDialog(nameof(Views.Dialogs.UcPlayerSelect), clpar, r => ret = r);
 
             /*　キャンセル　*/
             if (ret == null || ret.Result != Prism.Dialogs.ButtonResult.OK)
