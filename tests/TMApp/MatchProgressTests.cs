@@ -17,7 +17,7 @@ public class MatchProgressTests
     [Fact]
     public void AfterAMatchEndsItsLoserRefereesTheNextFreeMatchAtTheSameTable()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "4S", 1);
         TournamentPlay.AddPlayers(host, 4);
         TournamentPlay.Place(host);
@@ -40,7 +40,7 @@ public class MatchProgressTests
     [Fact]
     public void AGameStartIsAnnouncedOnlyWithATableAndNoWithdrawnSide()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "2S", 1);
         TournamentPlay.AddPlayers(host, 2);
         TournamentPlay.Place(host);
@@ -60,7 +60,7 @@ public class MatchProgressTests
     [Fact]
     public void CorrectingAFinishedMatchsPointsCountsNoSecondLoss()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "8W", 1);
         TournamentPlay.AddPlayers(host, 8);
         TournamentPlay.Place(host);

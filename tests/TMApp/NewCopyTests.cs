@@ -12,7 +12,7 @@ public class NewCopyTests
     [Fact]
     public void NewCopyKeepsThePlayersAndClearsTheirPlacesBoxesAndResults()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "4S", 1);
         TournamentPlay.AddPlayers(host, 4);
         TournamentPlay.Place(host);

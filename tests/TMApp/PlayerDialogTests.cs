@@ -40,7 +40,7 @@ public class PlayerDialogTests
 
     static TmAppHost Host(out Dialogs dialogs)
     {
-        var host = TournamentPlay.Host();
+        var host = new TmAppHost();
         dialogs = new Dialogs();
         host.Container.RegisterInstance<IDialogService>(dialogs);
         return host;

@@ -1,5 +1,7 @@
-using System.Reflection;
+using System.Xml;
+using System.Xml.Serialization;
 using log4net;
+using Prism.Ioc;
 using TMApp.Models;
 using TMApp.Models.Database;
 using Unity;
@@ -9,10 +11,20 @@ namespace Tests.TMApp;
 
 /// <summary>
 /// TM-APP's model layer in a Unity container registered as the program registers it (shared state
-/// as singletons, data items new per resolve), working on data files in a temp folder.
+/// as singletons, data items new per resolve, the embedded tournament.xml read as the start reads
+/// it), working on data files in a temp folder.
 /// </summary>
 internal sealed class TmAppHost : IDisposable
 {
+    static readonly TournamentInfo Info = ReadTournamentInfo();
+
+    static TournamentInfo ReadTournamentInfo()
+    {
+        using var stream = typeof(Consts).Assembly.GetManifestResourceStream("TMApp.Resources.tournament.xml")!;
+        using var reader = XmlReader.Create(new StreamReader(stream), new XmlReaderSettings { CheckCharacters = false });
+        return (TournamentInfo)new XmlSerializer(typeof(TournamentInfo)).Deserialize(reader)!;
+    }
+
     public IUnityContainer Container { get; } = new UnityContainer();
 
     public string Folder { get; } = Directory.CreateTempSubdirectory("tmapp-tests-").FullName;
@@ -20,7 +32,8 @@ internal sealed class TmAppHost : IDisposable
     public TmAppHost()
     {
         Container.RegisterInstance<ILog>(LogManager.GetLogger(typeof(TmAppHost)));
-        Container.RegisterInstance(new TournamentInfo());
+        Container.RegisterInstance(Info);
+        Container.RegisterInstance<IContainerProvider>(new Provider(Container));
         Container.RegisterInstance(new AppSettings());
         Container.RegisterSingleton<IDbCommon, DbCommon>();
         Container.RegisterSingleton<IDbConnection, DbConnection>();
@@ -44,6 +57,12 @@ internal sealed class TmAppHost : IDisposable
     }
 
     public T Get<T>() => Container.Resolve<T>();
+
+    sealed class Provider(IUnityContainer container) : IContainerProvider
+    {
+        public object Resolve(Type type) => container.Resolve(type);
+        public object Resolve(Type type, string name) => container.Resolve(type, name);
+    }
 
     /// <summary>The text of one of the program's embedded SQL scripts.</summary>
     public static string Script(string name)

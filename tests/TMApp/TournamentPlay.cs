@@ -1,6 +1,3 @@
-using System.Xml;
-using System.Xml.Serialization;
-using Prism.Ioc;
 using TMApp.Models;
 using Xunit;
 using Unity;
@@ -8,34 +5,10 @@ using Unity;
 namespace Tests.TMApp;
 
 /// <summary>
-/// Sets up, places and plays tournaments through TM-APP's models, on a TmAppHost that holds the
-/// embedded tournament.xml (read as the start reads it) and the container provider GameResult needs.
+/// Sets up, places and plays tournaments through TM-APP's models, on a TmAppHost.
 /// </summary>
 internal static class TournamentPlay
 {
-    static readonly TournamentInfo Info = ReadTournamentInfo();
-
-    static TournamentInfo ReadTournamentInfo()
-    {
-        using var stream = typeof(Consts).Assembly.GetManifestResourceStream("TMApp.Resources.tournament.xml")!;
-        using var reader = XmlReader.Create(new StreamReader(stream), new XmlReaderSettings { CheckCharacters = false });
-        return (TournamentInfo)new XmlSerializer(typeof(TournamentInfo)).Deserialize(reader)!;
-    }
-
-    sealed class Provider(IUnityContainer container) : IContainerProvider
-    {
-        public object Resolve(Type type) => container.Resolve(type);
-        public object Resolve(Type type, string name) => container.Resolve(type, name);
-    }
-
-    public static TmAppHost Host()
-    {
-        var host = new TmAppHost();
-        host.Container.RegisterInstance(Info);
-        host.Container.RegisterInstance<IContainerProvider>(new Provider(host.Container));
-        return host;
-    }
-
     /// <summary>A new data file whose settings are confirmed as "設定完了" does (boxes and matches built).</summary>
     public static void Settings(TmAppHost host, string format, int remaining, int groups = 1,
         UseClassStatus useClass = UseClassStatus.NotUse)

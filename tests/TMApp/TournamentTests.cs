@@ -31,7 +31,7 @@ public class TournamentTests
     [MemberData(nameof(RemainingChoices))]
     public void EveryFormatPlaysToTheEndOrStopsAtTheRemainingChoice(string format, int remaining)
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, format, remaining, groups: 2);
         var size = host.Get<IBaseSetting>().GameFormatNum[format];
         TournamentPlay.MarkBye(host, size);
@@ -70,7 +70,7 @@ public class TournamentTests
     [InlineData("16W")]
     public void BoxAutoSetHomeKeepsClubMatesApartInTheFirstRound(string format)
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, format, 1);
         TournamentPlay.AddPlayers(host, host.Get<IBaseSetting>().GameFormatNum[format], no => $"クラブ{(no + 1) / 2}");
 
@@ -83,7 +83,7 @@ public class TournamentTests
     [Fact]
     public void WithoutClassesTheOtherSideGetsTheWinPointAndEqualPointsAreAnError()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         host.Get<IBaseSetting>().UseClass = UseClassStatus.NotUse;
         host.Get<IBaseSetting>().WinPoint = 5;
         var game = host.Get<IGameResult>();
@@ -109,7 +109,7 @@ public class TournamentTests
     [Fact]
     public void WithClassesTheSideAtItsClassPointWins()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "2S", 1, useClass: UseClassStatus.Use);
         var classes = new ObservableCollection<IPlayerLank>();
         foreach (var (name, point) in new[] { ("初段", 3), ("二段", 5) })
@@ -148,7 +148,7 @@ public class TournamentTests
     [Fact]
     public void AFinishedMatchCanBeCancelledUntilItsNextMatchStarts()
     {
-        using var host = TournamentPlay.Host();
+        using var host = new TmAppHost();
         TournamentPlay.Settings(host, "8W", 1);
         TournamentPlay.AddPlayers(host, 8);
         TournamentPlay.Place(host);
