@@ -534,9 +534,9 @@ namespace TMApp.ViewModels
             if (item.BoxData.FreeSpace == FreeSpace.NotFreeSpace &&
                 item.BoxData.KikenFlag == KikenFlag.Normal)
             {
-              // The winner by default gets its rank's point value when classes are unused, and a
-              // flat 1 when classes are used. Free spaces and withdrawn sides get 0.
-              item.Point = BaseSetting.UseClass == UseClassStatus.NotUse ? item.PlayerData.PlayerLank.Point : 1;
+              // The winner by default gets its rank's point value when classes are used, and a
+              // flat 1 when classes are unused. Free spaces and withdrawn sides get 0.
+              item.Point = BaseSetting.UseClass == UseClassStatus.Use ? item.PlayerData.PlayerLank.Point : 1;
             }
             else
             {
