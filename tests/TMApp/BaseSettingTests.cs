@@ -1,5 +1,8 @@
 using System.ComponentModel;
+using Prism.Dialogs;
 using TMApp.Models;
+using TMApp.ViewModels;
+using Unity;
 using Xunit;
 
 namespace Tests.TMApp;
@@ -56,5 +59,20 @@ public class BaseSettingTests
         property.SetValue(setting, valid);
         Assert.False(setting.HasErrors);
         Assert.Empty(setting.GetErrors(field));
+    }
+
+    /// <summary>
+    /// The licence gate, through the built stand-in library, which refuses every key: unlicensed,
+    /// the settings screen offers only the 2S and 4S formats.
+    /// </summary>
+    [Fact]
+    public void UnlicensedTheSettingsScreenOffersOnlyTwoAndFourPlayerFormats()
+    {
+        using var host = new TmAppHost();
+        host.NewFile();
+        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
+        host.Container.RegisterInstance<IDialogService>(new PlayerDialogTests.Dialogs());
+        var screen = host.Get<UcBaseSettingViewModel>();
+        Assert.Equal(["2S", "4S"], screen.GameFormatLists.Select(x => x.GameFormat));
     }
 }

@@ -15,7 +15,7 @@ namespace Tests.TMApp;
 public class PlayerDialogTests
 {
     /// <summary>Answers every dialog with OK and keeps the texts of the messages shown.</summary>
-    sealed class Dialogs : IDialogService
+    internal sealed class Dialogs : IDialogService
     {
         public List<string> Messages { get; } = [];
 

@@ -101,8 +101,8 @@ internal sealed class TmAppHost : IDisposable
     }
 
     /// <summary>
-    /// Opens a data file as the "open" command does (without its licence check, which needs the
-    /// native licence library): base settings read, the version checked, an older file upgraded
+    /// Opens a data file as the "open" command does (without its licence check, which unlicensed
+    /// refuses formats beyond 2S and 4S): base settings read, the version checked, an older file upgraded
     /// by the alter script, the app status read. False when the file is of a newer version.
     /// </summary>
     public bool Open(string path)

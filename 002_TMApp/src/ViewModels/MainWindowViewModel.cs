@@ -351,6 +351,7 @@ namespace TMApp.ViewModels
             // This handler is added without first being removed. A second call to SetEventHandler
             // would run it twice for each change.
             AppStatus.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(AppStatus_PropertyChange);
+            AppStatus_PropertyChange(AppStatus, new System.ComponentModel.PropertyChangedEventArgs(null));
         }
 
         #region VieModel通知のメソッド
