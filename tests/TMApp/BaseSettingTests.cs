@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using Prism.Dialogs;
+using Tests.SpeakCtrl;
 using TMApp.Models;
 using TMApp.ViewModels;
 using Unity;
@@ -71,7 +72,7 @@ public class BaseSettingTests
         using var host = new TmAppHost();
         host.NewFile();
         host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
-        host.Container.RegisterInstance<IDialogService>(new PlayerDialogTests.Dialogs());
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
         var screen = host.Get<UcBaseSettingViewModel>();
         Assert.Equal(["2S", "4S"], screen.GameFormatLists.Select(x => x.GameFormat));
     }

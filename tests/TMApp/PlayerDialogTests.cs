@@ -3,6 +3,7 @@ using Prism.Dialogs;
 using TMApp.Models;
 using TMApp.ViewModels;
 using TMApp.ViewModels.Dialogs;
+using Tests.SpeakCtrl;
 using Unity;
 using Xunit;
 
@@ -14,20 +15,6 @@ namespace Tests.TMApp;
 /// </summary>
 public class PlayerDialogTests
 {
-    /// <summary>Answers every dialog with OK and keeps the texts of the messages shown.</summary>
-    internal sealed class Dialogs : IDialogService
-    {
-        public List<string> Messages { get; } = [];
-
-        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
-        {
-            if (name == "UcMessage") Messages.Add(parameters.GetValue<string>("Text"));
-            callback(new DialogResult(ButtonResult.OK));
-        }
-
-        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback) { }
-    }
-
     /// <summary>Hands the dialog view model the close listener, as the dialog service does; its results land in the returned list.</summary>
     static List<IDialogResult> Closes(IDialogAware dialog)
     {
@@ -38,10 +25,10 @@ public class PlayerDialogTests
         return closes;
     }
 
-    static TmAppHost Host(out Dialogs dialogs)
+    static TmAppHost Host(out RecordingDialogs dialogs)
     {
         var host = new TmAppHost();
-        dialogs = new Dialogs();
+        dialogs = new RecordingDialogs();
         host.Container.RegisterInstance<IDialogService>(dialogs);
         return host;
     }
@@ -104,7 +91,7 @@ public class PlayerDialogTests
         select.IsAllSelected = true;
         select.AllSelectCommand.Execute();
         select.OkCommand.Execute();
-        Assert.Equal(["選択可能人数を超えています。"], dialogs.Messages);
+        Assert.Equal(["選択可能人数を超えています。"], dialogs.Shown.Where(s => s.Name == "UcMessage").Select(s => s.Parameters.GetValue<string>("Text")));
         Assert.Empty(closes);
         select.PlayerDatas.Last().PlayerSelect = false;
         select.OkCommand.Execute();
