@@ -43,7 +43,9 @@ namespace SpeakCtrl.Models
             (System.IO.MemoryStream waveStream, WaveFormat waveFormat) = await speechService.SynthesizeWavAsync(text, pitch, rate);
 
             // The fields hold only the latest playback, and that is what Stop and PlaybackState
-            // act on.
+            // act on. An earlier output still held is released first, without a completion.
+            if (_waveOut != null) _waveOut.PlaybackStopped -= OnPlaybackStopped;
+            Stop();
             _audioStream = new RawSourceWaveStream(waveStream, waveFormat);
 
             _waveOut = new WaveOutEvent();

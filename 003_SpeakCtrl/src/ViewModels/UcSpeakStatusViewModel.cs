@@ -106,6 +106,11 @@ namespace SpeakCtrl.ViewModels
         /// 画面を消すかのフラグ格納用
         /// </summary>
         private DelegateCommand windowClose;
+
+        /// <summary>
+        /// 破棄済みかのフラグ（ループ処理を止める）
+        /// </summary>
+        private bool disposed;
         #endregion ========================================================================================================
 
         /// <summary>
@@ -172,6 +177,9 @@ namespace SpeakCtrl.ViewModels
                     // 500ミリ秒待機する。
                     await Task.Delay(500).ConfigureAwait(false);
 
+                    // 破棄済みの場合はループを抜ける。
+                    if (disposed) { break; }
+
                     // 右リストが存在しない場合
                     if (SpeakLists.Count == 0)
                     {
@@ -184,8 +192,8 @@ namespace SpeakCtrl.ViewModels
                             ExecuteBtnClick();
                         });
 
-                        // This break is the only way out of the loop, so polling stops once the
-                        // dialog has been asked to close.
+                        // Polling stops once the dialog has been asked to close, or once Dispose
+                        // has run because the dialog was closed some other way.
                         break;
                     }
 
@@ -360,23 +368,14 @@ namespace SpeakCtrl.ViewModels
             if(SpeakSync == null) { return; }
 
             // Flag works as a one-shot request. The sender fills SpeakSync's fields and sets Flag
-            // to true, and this handler reads them and resets Flag. Resetting raises
+            // to true, and this handler reads them and resets Flag before its first await, so a
+            // request raised meanwhile finds Flag false and is taken too. Resetting raises
             // PropertyChanged again, which re-enters here and does nothing because Flag is now
             // false.
             if (SpeakSync.Flag)
             {
                 // 発声情報のインスタンスを取得します。
                 ISpeakCtrlStatus speakStatus = Container.Resolve<ISpeakCtrlStatus>();
-
-                // 発声情報の初期化処理の実行
-                try
-                {
-                    // InitializeAsync loads the speaker list and subscribes to playback
-                    // completion. Any exception is ignored so the announcement is still queued; an
-                    // empty speaker list makes RunSpeak use the Voicetext path.
-                    await speakStatus.InitializeAsync();
-                }
-                catch (Exception) { }
 
                 // Model > ISpeakCtrlStatus 内に値を時間する。
                 speakStatus.GameNo = SpeakSync.GameNo;
@@ -395,15 +394,25 @@ namespace SpeakCtrl.ViewModels
                 speakStatus.VoiceVoxSpeakerIdx = SpeakSync.VoiceVoxSpeakerIdx;
                 speakStatus.VoiceVoxSpeakerStyleIdx = SpeakSync.VoiceVoxSpeakerStyleIdx;
 
+                // 値を受け取ったからフラグを倒しておく。
+                SpeakSync.Flag = false;
+
+                // 発声情報の初期化処理の実行
+                try
+                {
+                    // InitializeAsync loads the speaker list and subscribes to playback
+                    // completion. Any exception is ignored so the announcement is still queued; an
+                    // empty speaker list makes RunSpeak use the Voicetext path.
+                    await speakStatus.InitializeAsync();
+                }
+                catch (Exception) { }
+
                 // 合成音声に対する発声文章が設定されている場合
                 if (!string.IsNullOrEmpty(speakStatus.Wording))
                 {
                     // リストに追加する。
                     this.AddSpeakLists(speakStatus);
                 }
-
-                // 処理を終えたからフラグを倒しておく。
-                SpeakSync.Flag = false;
             }
         }
         #endregion ========================================================================================================
@@ -508,6 +517,11 @@ namespace SpeakCtrl.ViewModels
 
                 // 同期クラスの変更時処理
                 SpeakSync.PropertyChanged -= SpeakSyncPropertyChangedAsync;
+
+                // The loop stops here, so the dialog is marked closed here as well: the next
+                // request opens a new one.
+                disposed = true;
+                SpeakSync.IsOpenDialog = false;
             }
         }
         #endregion ========================================================================================================
