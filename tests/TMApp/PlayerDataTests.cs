@@ -89,6 +89,22 @@ public class PlayerDataTests
         Assert.True(player.BoxSetOK);
     }
 
+    /// <summary>Club-aware placing of 6 players without a club into 4 boxes: the boxes fill, the rest wait, no temporary club name is left.</summary>
+    [Fact]
+    public void ClubAwarePlacingWithMorePlayersThanBoxesFillsTheBoxesAndClearsTheTemporaryClubNames()
+    {
+        using var host = new TmAppHost();
+        TournamentPlay.Settings(host, "4S", 1);
+        TournamentPlay.AddPlayers(host, 6);
+        var method = host.Get<IPlayerDataMethod>();
+        var players = method.GetPlayerData();
+
+        method.BoxAutoSetHome(players, host.Get<IBoxDataMethod>().GetW1BoxData(), players.Select(p => p.PlayerNo).ToList());
+
+        Assert.Equal(4, method.GetPlayerData().Count(p => p.BoxSetOK));
+        Assert.All(method.GetPlayerData().Concat(players), p => Assert.Equal("", p.HomeName));
+    }
+
     [Theory]
     [InlineData(false, 2)]
     [InlineData(true, 1)]

@@ -313,7 +313,7 @@ namespace TMApp.Models
                 {
                     return new ValidationResult($"1から{data.MaxKumiNumber}までの数値を入力してください。");
                 }
-                if (value.ToString().Length > 3)
+                if (value.ToString().Length > 2)
                 {
                     return new ValidationResult("2桁までの数値を入力してください。");
                 }
@@ -343,7 +343,7 @@ namespace TMApp.Models
                 {
                     return new ValidationResult($"1から{data.MaxKumiOfNumber}までの数値を入力してください。");
                 }
-                if (value.ToString().Length > 3)
+                if (value.ToString().Length > 2)
                 {
                     return new ValidationResult("2桁までの数値を入力してください。");
                 }

@@ -381,7 +381,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                 return true;
             }
         }
-        catch (Exception ex) when (ex is IOException or SecurityException)
+        catch (Exception ex) when (ex is IOException or SecurityException or UnauthorizedAccessException)
         {
             this.log.Error(ex);
             return false;
@@ -500,7 +500,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
     /// <param name="selectPlayers">選択プレイヤーNOリスト</param>
     public void BoxAutoSet(ObservableCollection<IPlayerData> playerDatas, ObservableCollection<IBoxData> boxDatas, List<int> selectPlayers)
     {
-        if (selectPlayers == null)
+        if (selectPlayers == null || selectPlayers.Count == 0)
         {
             return;
         }
@@ -515,8 +515,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             foreach (var box in notUsedBoxs)
             {
                 // One random selected player per box; removing the picked entry keeps each player
-                // from being placed twice. An empty selectPlayers gives Next(0, 0) = 0, and the
-                // following index access throws.
+                // from being placed twice.
                 var idx = random.Next(0, selectPlayers.Count);
                 var player = playerDatas.First(x => x.PlayerNo == selectPlayers[idx]);
                 this.UpdatePlayer(player, box);
@@ -586,6 +585,11 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                         // Groups that still have an open position, compared with groups that
                         // already hold a player of the same home name.
                         var wkKumiList = noneBoxDatas.UnPlaced().Select(x => x.Kumi).Distinct().ToList();
+                        // Boxes ran out first: as in BoxAutoSet, the remaining players stay unplaced.
+                        if (wkKumiList.Count == 0)
+                        {
+                            continue;
+                        }
                         var nextWinKumiList = boxDatas.Where(x => playerDatas.FirstOrDefault(px => px.PlayerNo == x.PlayerNo)?.HomeName == playerItem.HomeName).Select(x => x.Kumi).Distinct().ToList();
                         var kumiSelectList = wkKumiList.Except(nextWinKumiList).ToList();
                         // Preferred case: a group with no club mate at all, picked at random.
@@ -698,9 +702,16 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                     }
                 }
             }
-
+        }
+        catch (Exception ex)
+        {
+            this.log.Error(ex);
+            throw;
+        }
+        finally
+        {
             // Temporary names are removed from players, boxes and the database, because
-            // UpdatePlayer saved them. This must stay after all placing.
+            // UpdatePlayer saved them, also when placing failed. This must stay after all placing.
             foreach (var playerItem in players.Where(x => x.HomeName.StartsWith(Consts.TmAppTempHomeName, StringComparison.Ordinal)))
             {
                 playerItem.HomeName = "";
@@ -714,11 +725,6 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             // Clears by prefix in the table too, which also covers rows from an earlier run that
             // failed before this point.
             UpdateAutoSetTempHomeNameClear();
-        }
-        catch (Exception ex)
-        {
-            this.log.Error(ex);
-            throw;
         }
     }
 

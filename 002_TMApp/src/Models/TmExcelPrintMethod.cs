@@ -61,7 +61,7 @@ namespace TMApp.Models
             // itself stays unchanged.
             File.Copy(templateFile, outputPath,true);
             Log.Info($"File Copy from:{templateFile}  to:{outputPath}");
-            var workbook = new XLWorkbook(outputPath);
+            using var workbook = new XLWorkbook(outputPath);
             Log.Info($"WorkBook Open.");
             int sequence = 0;
             foreach (var blockItem in TmExcelParam.BlockItems)
