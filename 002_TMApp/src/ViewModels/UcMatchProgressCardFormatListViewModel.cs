@@ -432,11 +432,11 @@ namespace TMApp.ViewModels
         }
         item.FirstName.Add(selectResult.GameResultDtls[i].PlayerData.KanaMei);
       }
-      Channel channel;
+      Channel channel = null;
       try
       {
-        // A new channel to the local voice service on port 55001 is created on every announcement,
-        // and it is never shut down here. Only RpcException is caught, so other failures surface
+        // A new channel to the local voice service on port 55001 is created on every announcement
+        // and shut down in finally. Only RpcException is caught, so other failures surface
         // through the unawaited task.
         channel = new Channel("127.0.0.1", 55001, ChannelCredentials.Insecure);
         var client = new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
@@ -448,6 +448,10 @@ namespace TMApp.ViewModels
       {
         Log.Error(ex);
         DialogService.ShowMessageErr(Properties.Resources.AutoSpeakError);
+      }
+      finally
+      {
+        if (channel != null) { await channel.ShutdownAsync(); }
       }
     }
 
@@ -551,14 +555,14 @@ namespace TMApp.ViewModels
         {
           var cnt = 0;
           // Reloading the upcoming list is tried up to four times: the catch rethrows once cnt
-          // passes 3. ConfigureAwait(false) means the assignment after the first await may run off
-          // the UI thread.
+          // passes 3. ConfigureAwait(true) keeps the assignment, the retries and the error dialog
+          // on the UI thread.
           while (true)
           {
             try
             {
               cnt++;
-              var result = await GetGameResultYotei().ConfigureAwait(false);
+              var result = await GetGameResultYotei().ConfigureAwait(true);
               GameResultYotei = result;
               break;
             }
@@ -602,8 +606,8 @@ namespace TMApp.ViewModels
     private void ExecuteSaveGameResultCommand(IGameResult target)
     {
       // Saving is skipped while the card or either of its first two detail rows has validation
-      // errors. That keeps invalid edits out of the database, and any other failure is only
-      // logged.
+      // errors. That keeps invalid edits out of the database, and a database failure is logged
+      // and reported to the user.
       if (target == null || target.HasErrors ||
           target.GameResultDtls[0].HasErrors ||
           target.GameResultDtls[1].HasErrors)
@@ -619,6 +623,7 @@ namespace TMApp.ViewModels
       catch (SQLiteException ex)
       {
         Log.Error("カード自動保存 異常発生", ex);
+        DialogService.ShowMessageErr(Properties.Resources.ResultYotei_E002, AppStatus.AppName);
       }
     }
 
@@ -919,9 +924,9 @@ namespace TMApp.ViewModels
         Consts.CursorsWait(false);
         Log.Error(ex);
         DialogService.ShowMessageErr(Properties.Resources.ResultYotei_E003, AppStatus.AppName);
-        // On a database error this returns null, so callers assigning it to GameResultYotei leave
-        // the list null and later Remove or Contains calls on it will throw.
-        return null;
+        // On a database error the current list is kept (an empty one before the first load), so
+        // callers assigning it to GameResultYotei never leave the list null.
+        return GameResultYotei ?? new ObservableCollection<IGameResult>();
       }
       finally
       {
@@ -959,6 +964,8 @@ namespace TMApp.ViewModels
         Consts.CursorsWait(false);
         Log.Error(ex);
         DialogService.ShowMessageErr(Properties.Resources.ResultYotei_E003, AppStatus.AppName);
+        // The current list is kept, or an empty one before the first load, so it is never null.
+        GameResultRun ??= new ObservableCollection<IGameResult>();
         return;
       }
       finally

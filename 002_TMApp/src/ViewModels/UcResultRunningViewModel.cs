@@ -521,11 +521,12 @@ public class UcResultRunningViewModel : BindableBase
             item.FirstName.Add([SelectGameResult.GameResultDtls[idx].PlayerData.KanaMei]);
         }
 
+        Channel channel = null;
         try
         {
-            // A new channel to localhost port 55001 is opened on every call, and AddSpeak blocks
-            // this thread until it replies. Only RpcException is caught.
-            var channel = new Channel("localhost", 55001, ChannelCredentials.Insecure);
+            // A new channel to localhost port 55001 is opened on every call and shut down in
+            // finally, and AddSpeak blocks this thread until it replies. Only RpcException is caught.
+            channel = new Channel("localhost", 55001, ChannelCredentials.Insecure);
             var client = new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
 
             var resp = client.AddSpeak(item);
@@ -535,6 +536,10 @@ public class UcResultRunningViewModel : BindableBase
         {
             Log.Error(ex);
             DialogService.ShowMessageErr(Resources.AutoSpeakError);
+        }
+        finally
+        {
+            channel?.ShutdownAsync().Wait();
         }
 
     }

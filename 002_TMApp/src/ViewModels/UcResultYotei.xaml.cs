@@ -194,6 +194,8 @@ namespace TMApp.ViewModels
                 // unobserved task when called from Initialize.
                 Log.Error(e);
                 DialogService.ShowMessageErr(Resources.ResultYotei_E003, AppStatus.AppName);
+                // Before the first load the list would stay null, so an empty one is set instead.
+                GameResult ??= new ObservableCollection<IGameResult>();
             }
             finally
             {
@@ -445,12 +447,13 @@ namespace TMApp.ViewModels
                 // Given-name kana is added as is and may be empty.
                 item.FirstName.Add(SelectGameResult.GameResultDtls[i].PlayerData.KanaMei);
             }
+            Grpc.Core.Channel channel = null;
             try
             {
                 // Each announcement opens a new plaintext channel to the speech service on the
-                // local machine at port 55001 and awaits AddSpeak.
+                // local machine at port 55001, awaits AddSpeak and shuts the channel down in finally.
                 var response = await new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(
-                    new Grpc.Core.Channel("127.0.0.1", 55001,
+                    channel = new Grpc.Core.Channel("127.0.0.1", 55001,
                     Grpc.Core.ChannelCredentials.Insecure))
                     .AddSpeakAsync(item);
 
@@ -463,6 +466,10 @@ namespace TMApp.ViewModels
                 // retrying.
                 Log.Error(e);
                 DialogService.ShowMessageErr(Resources.AutoSpeakError);
+            }
+            finally
+            {
+                if (channel != null) { await channel.ShutdownAsync(); }
             }
         }
 
@@ -644,9 +651,9 @@ namespace TMApp.ViewModels
             /*  Sqlite例外  */
             catch (SQLiteException)
             {
-                // A failed save is only logged, with no dialog, and the edit stays in memory
-                // unsaved.
+                // A failed save is logged and reported; the edit stays in memory unsaved.
                 Log.Error("行更新後コマンド　異常発生");
+                DialogService.ShowMessageErr("行更新後処理で異常が発生しました。");
             }
         }
 
