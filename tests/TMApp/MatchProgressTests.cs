@@ -1,5 +1,9 @@
 using System.Collections.ObjectModel;
+using Prism.Dialogs;
 using TMApp.Models;
+using TMApp.ViewModels.Dialogs;
+using Tests.SpeakCtrl;
+using Unity;
 using Xunit;
 
 namespace Tests.TMApp;
@@ -52,6 +56,30 @@ public class MatchProgressTests
         Assert.True(card.AutoSpeakCommand.CanExecute(GetGameType.Running));
         card.GameResultDtls[1].BoxData.KikenFlag = KikenFlag.Kiken;
         Assert.False(card.AutoSpeakCommand.CanExecute(GetGameType.Yotei));
+    }
+
+    /// <summary>
+    /// The card's detail dialog closed by the window's close button gives the card its own
+    /// actions back, so a later print prints.
+    /// </summary>
+    [Fact]
+    public void ACardsDetailDialogClosedByTheWindowGivesTheCardItsActionsBack()
+    {
+        using var host = new TmAppHost();
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        TournamentPlay.Settings(host, "2S", 1);
+        TournamentPlay.AddPlayers(host, 2);
+        TournamentPlay.Place(host);
+        var card = TournamentPlay.Games(host, GetGameType.Yotei).Single();
+        var prints = 0;
+        card.PrintAction = () => prints++;
+
+        var dialog = host.Get<UcMatchProgressCardFormatItemDetailViewModel>();
+        dialog.OnDialogOpened(new DialogParameters { { "GameResult", card } });
+        dialog.OnDialogClosed();
+        card.PrintAction();
+
+        Assert.Equal(1, prints);
     }
     /// <summary>
     /// Correcting a finished match's points (訂正) saves the points without moving the bracket

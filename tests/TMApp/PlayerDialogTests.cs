@@ -1,6 +1,7 @@
 using System.Reflection;
 using Prism.Dialogs;
 using TMApp.Models;
+using TMApp.Models.Database;
 using TMApp.ViewModels;
 using TMApp.ViewModels.Dialogs;
 using Tests.SpeakCtrl;
@@ -63,6 +64,22 @@ public class PlayerDialogTests
         Assert.Equal(InputModeType.Update, closes.Single().Parameters.GetValue<InputModeType>(nameof(InputModeType)));
     }
 
+    /// <summary>The Delete button binds before the mode is passed; opening in Update mode shows it.</summary>
+    [Fact]
+    public void OpeningInUpdateModeShowsDelete()
+    {
+        using var host = Host(out _);
+        host.NewFile();
+        var dialog = host.Get<UcPlayerInfoCardFormatItemDetailViewModel>();
+        var changed = new List<string>();
+        dialog.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+        dialog.OnDialogOpened(new DialogParameters { { "PlayerData", host.Get<IPlayerData>() }, { "ModeType", DisplayModeType.Update } });
+
+        Assert.Contains(nameof(dialog.IsDeleteButtonVisible), changed);
+        Assert.True(dialog.IsDeleteButtonVisible);
+    }
+
     /// <summary>
     /// Automatic placement offers the players not yet placed and without errors (in a playoff,
     /// only its players), and takes no more than there are open boxes.
@@ -103,5 +120,44 @@ public class PlayerDialogTests
         host.Get<IBaseSetting>().Playoff = PlayoffStatus.Yes;
         select.OnDialogOpened(new DialogParameters { { "SelectMode", Consts.PlayerSelectType.AutoSet } });
         Assert.Equal([3], select.PlayerDatas.Select(p => p.PlayerNo));
+    }
+
+    /// <summary>
+    /// Choosing one player (the referee) offers those not in a running match, also when a player
+    /// is in two of them, narrowed by a name also where the kana are left empty; a failed read of
+    /// the boxes ends the dialog with Abort after a message.
+    /// </summary>
+    [Fact]
+    public void ChoosingOneLeavesOutThePlayersOfRunningMatches()
+    {
+        using var host = Host(out var dialogs);
+        TournamentPlay.Settings(host, "4S", 1);
+        TournamentPlay.AddPlayers(host, 4);
+        TournamentPlay.Place(host);
+        var method = host.Get<IGameResultMethod>();
+        foreach (var game in TournamentPlay.Games(host, GetGameType.Yotei).Take(2))
+            TournamentPlay.Play(host, game, 0);
+        foreach (var game in TournamentPlay.Games(host, GetGameType.All).Where(g => g.GameNo != 2))
+        {
+            game.Status = GameStatus.GameStart;
+            method.SaveValue(game);
+        }
+        var running = TournamentPlay.Games(host, GetGameType.Running).SelectMany(g => g.GameResultDtls).Select(d => d.BoxData.PlayerNo);
+
+        var select = host.Get<UcPlayerSelectViewModel>();
+        var closes = Closes(select);
+        select.OnDialogOpened(new DialogParameters { { "SelectMode", Consts.PlayerSelectType.One } });
+        Assert.Equal(Enumerable.Range(1, 4).Except(running), select.PlayerDatas.Select(p => p.PlayerNo));
+        select.FillterValue = "選手";
+        select.FillterCommand.Execute();
+        Assert.Equal(Enumerable.Range(1, 4).Except(running), select.PlayerDatas.Select(p => p.PlayerNo));
+        select.FillterValue = "鈴木";
+        select.FillterCommand.Execute();
+        Assert.Empty(select.PlayerDatas);
+
+        host.Get<IDbConnection>().ExecQuery("drop table BoxInfo;");
+        select.OnDialogOpened(new DialogParameters { { "SelectMode", Consts.PlayerSelectType.One } });
+        Assert.Equal(ButtonResult.Abort, closes.Single().Result);
+        Assert.Single(dialogs.Shown, s => s.Name == "UcMessage");
     }
 }

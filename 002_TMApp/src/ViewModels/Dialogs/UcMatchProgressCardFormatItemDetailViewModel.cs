@@ -202,6 +202,8 @@ namespace TMApp.ViewModels.Dialogs
 
         public void OnDialogClosed()
         {
+            // A close by the window's close button runs no wrapper, so the originals go back here.
+            RestoreAction();
         }
 
         public void OnDialogOpened(IDialogParameters parameters)
@@ -215,8 +217,8 @@ namespace TMApp.ViewModels.Dialogs
                 Title = parameters.GetValue<string>("Title");
             };
 
-            // The actions are wrapped as soon as the result arrives, so every later action call
-            // routes through this dialog.
+            // The actions are wrapped as soon as the result arrives, so every action call while
+            // the dialog is open routes through this dialog.
             if (parameters.ContainsKey("GameResult"))
             {
                 SelectGameResult = parameters.GetValue<IGameResult>("GameResult");

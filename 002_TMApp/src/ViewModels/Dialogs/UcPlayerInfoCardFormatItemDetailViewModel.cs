@@ -103,16 +103,23 @@ namespace TMApp.ViewModels.Dialogs
         public DisplayModeType ModeType
         {
             get { return this.modeType; }
-            set { this.SetProperty(ref this.modeType, value); }
+            set
+            {
+                this.SetProperty(ref this.modeType, value);
+                // The view binds the Delete button before OnDialogOpened passes ModeType, so
+                // IsDeleteButtonVisible, which follows ModeType, is announced too.
+                this.SetProperty(ref this.isDeleteButtonVisible, value == DisplayModeType.Update, nameof(this.IsDeleteButtonVisible));
+            }
         }
 
+        private bool isDeleteButtonVisible;
         /// <summary>
         /// 削除ボタンの表示制御
         /// </summary>
         public bool IsDeleteButtonVisible
         {
             // Delete is offered only in Update mode; a new entry has nothing stored to delete yet.
-            get { return this.ModeType == DisplayModeType.Update; }
+            get { return this.isDeleteButtonVisible; }
         }
 
         private IPlayerData playerData = default!;
@@ -128,7 +135,7 @@ namespace TMApp.ViewModels.Dialogs
                 {
                     // The handler is removed before it is added so that assigning the same object
                     // again never subscribes it twice. The previous PlayerData is not unsubscribed
-                    // here.
+                    // here; OnDialogClosed unsubscribes the last one.
                     if (this.playerData is INotifyPropertyChanged propertyChangedSource)
                     {
                         // 値の変更時のイベントをサブスクライブ
@@ -261,8 +268,8 @@ namespace TMApp.ViewModels.Dialogs
         private bool CanExecuteDeleteCommand()
         {
             // Delete is allowed when play has not started, or when play has started but this
-            // player's box is not yet set. The button is not re-queried when these values change,
-            // only when WPF requeries it.
+            // player's box is not yet set. The button is re-queried when PlayerData is passed or
+            // changes.
             return (this.AppStatus.GameStart != Consts.GameStart) || (this.PlayerData?.BoxSetOK == false);
         }
 
@@ -305,6 +312,11 @@ namespace TMApp.ViewModels.Dialogs
         /// </summary>
         public void OnDialogClosed()
         {
+            // The caller's player outlives the dialog, so it lets go of this view model.
+            if (this.playerData is INotifyPropertyChanged propertyChangedSource)
+            {
+                propertyChangedSource.PropertyChanged -= this.PlayerData_PropertyChanged;
+            }
         }
 
         /// <summary>
@@ -354,11 +366,12 @@ namespace TMApp.ViewModels.Dialogs
         private void PlayerData_PropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
             Log4netExtentions.MethodStart(this.Log, nameof(PlayerData_PropertyChanged));
-            // Only Save depends on PlayerData errors, so only Save is re-evaluated; Delete is not.
-            // A setter raises PropertyChanged before it validates, so the errors are brought up to
-            // date first.
+            // Save depends on PlayerData errors and Delete on its box state, so both are
+            // re-evaluated. A setter raises PropertyChanged before it validates, so the errors are
+            // brought up to date first.
             this.PlayerData.ValidateProperties();
             this.SaveCommand.RaiseCanExecuteChanged();
+            this.DeleteCommand.RaiseCanExecuteChanged();
         }
 
         #endregion

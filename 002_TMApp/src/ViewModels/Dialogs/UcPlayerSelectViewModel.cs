@@ -341,12 +341,13 @@ namespace TMApp.ViewModels.Dialogs
             }
 
             // フィルター
+            // A name part left empty is stored as null, and matches nothing.
             PlayerDatas = new ObservableCollection<IPlayerData>(PlayerDatas.Where(x =>
-                x.KanjiSei.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) ||
-                x.KanjiMei.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) ||
-                x.KanaSei.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) ||
-                x.KanaMei.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) ||
-                x.HomeName.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase)));
+                x.KanjiSei?.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) == true ||
+                x.KanjiMei?.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) == true ||
+                x.KanaSei?.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) == true ||
+                x.KanaMei?.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) == true ||
+                x.HomeName?.Contains(FillterValue, System.StringComparison.OrdinalIgnoreCase) == true));
         }
 
         public bool CanCloseDialog()
@@ -409,13 +410,15 @@ namespace TMApp.ViewModels.Dialogs
 
                     // 試合結果済みの選手を除く
                     using var gameresult = GetGameResult();
-                    gameresult.Wait();
+                    // GetResult rethrows the database error itself, not wrapped, so the catch below sees it.
+                    gameresult.GetAwaiter().GetResult();
                     foreach (var gr in gameresult.Result)
                     {
                         foreach (var dtl in gr.GameResultDtls)
                         {
                             // 対象選手が組合せ結果一覧にあったら対象から除く
-                            PlayerDatas.Remove(PlayerDatas.First(x => x.PlayerNo == dtl.BoxData.PlayerNo));
+                            // A player in two of the games is already gone at the second.
+                            PlayerDatas.Remove(PlayerDatas.FirstOrDefault(x => x.PlayerNo == dtl.BoxData.PlayerNo));
                         }
                     }
                 }
@@ -432,7 +435,7 @@ namespace TMApp.ViewModels.Dialogs
                     foreach (var box in boxdata.Where(x => x.PlayerNo != Consts.PlayerNotSet))
                     {
                         // 対象選手が組合せ結果一覧にあったら対象から除く
-                        PlayerDatas.Remove(PlayerDatas.First(x => x.PlayerNo == box.PlayerNo));
+                        PlayerDatas.Remove(PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo));
                     }
 
                     // 条件エラー有データ除去
@@ -475,7 +478,7 @@ namespace TMApp.ViewModels.Dialogs
                 // 大会組合せ一覧取得（コードビハインド用）
                 var boxTask = Task.Run(() => BoxDataMethod.SelectAllData2List());
                 var playerTask = Task.Run(() => PlayerDataMethod.SelectAllData2List());
-                // ConfigureAwait(false) matters because Init blocks the UI thread with Wait.
+                // ConfigureAwait(false) matters because Init blocks the UI thread on the result.
                 // Without it, the continuation would wait for that blocked thread and the two
                 // would deadlock.
                 var boxDatas = await boxTask.ConfigureAwait(false);
