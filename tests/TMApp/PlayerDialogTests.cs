@@ -12,7 +12,8 @@ namespace Tests.TMApp;
 
 /// <summary>
 /// The players screen's dialogs (their view models; the list itself and drag and drop need WPF):
-/// the player card's Save button, and the choice of players for automatic placement.
+/// the player card's Save button, and the choice of players for automatic placement; and the older
+/// players screen's view model, which shares the list's numbering, placing and clearing.
 /// </summary>
 public class PlayerDialogTests
 {
@@ -159,5 +160,70 @@ public class PlayerDialogTests
         select.OnDialogOpened(new DialogParameters { { "SelectMode", Consts.PlayerSelectType.One } });
         Assert.Equal(ButtonResult.Abort, closes.Single().Result);
         Assert.Single(dialogs.Shown, s => s.Name == "UcMessage");
+    }
+
+    /// <summary>
+    /// The older players screen (UcPlayerRegist) with the playoff filter hiding placed players 2
+    /// and 3: a new player is numbered past them, taking a hidden player's box moves that player
+    /// out, and clearing the positions clears the hidden players too.
+    /// </summary>
+    [Fact]
+    public void ThePlayersScreenKeepsThePlayersTheFilterHides()
+    {
+        using var host = Host(out _);
+        TournamentPlay.Settings(host, "4S", 1);
+        TournamentPlay.AddPlayers(host, 3);
+        var players = host.Get<IPlayerDataMethod>();
+        var boxes = host.Get<IBoxDataMethod>();
+        foreach (var no in new[] { 2, 3 })
+        {
+            var player = players.GetPlayerData(no);
+            (player.Kumi, player.KumiOfNumber) = (1, no);
+            players.SaveValue(player);
+            var box = boxes.GetW1BoxData().First(b => b.BoxNo == no);
+            box.PlayerNo = no;
+            boxes.SaveValue(box);
+        }
+        var playoffPlayer = players.GetPlayerData(1);
+        playoffPlayer.Playoff = PlayoffStatus.Yes;
+        players.SaveValue(playoffPlayer);
+        host.Get<IBaseSetting>().Playoff = PlayoffStatus.Yes;
+        host.Container.RegisterSingleton<IPlayerDataSync, PlayerDataSync>();
+        var screen = host.Get<UcPlayerRegistViewModel>();
+
+        screen.NewPlayerKanjiSei = "山田";
+        screen.PlayerDataAddCommand.Execute();
+        Assert.Equal([1, 2, 3, 4], players.GetPlayerData().Select(p => p.PlayerNo));
+        Assert.Equal("選手3", players.GetPlayerData(3).KanjiSei);
+
+        screen.SelectPlayerData = screen.PlayerDatas.First(p => p.PlayerNo == 1);
+        (screen.SelectPlayerData.Kumi, screen.SelectPlayerData.KumiOfNumber) = (1, 2);
+        screen.DgPlayerRowEditEnding.Execute();
+        Assert.Equal(1, boxes.GetW1BoxData().First(b => b.BoxNo == 2).PlayerNo);
+        Assert.Null(players.GetPlayerData(2).KumiOfNumber);
+
+        host.Get<IAppStatus>().PlayerPositionAllClearAction.ActionProc();
+        Assert.All(players.GetPlayerData(), p => Assert.Null(p.KumiOfNumber));
+        Assert.All(boxes.GetW1BoxData(), b => Assert.Equal(Consts.PlayerNotSet, b.PlayerNo));
+    }
+
+    /// <summary>
+    /// Once a later visit opens the older players screen again, the screen of the earlier visit no
+    /// longer reloads when the player data changes.
+    /// </summary>
+    [Fact]
+    public void AnEarlierPlayersScreenStopsFollowingTheData()
+    {
+        using var host = Host(out _);
+        TournamentPlay.Settings(host, "4S", 1);
+        host.Container.RegisterSingleton<IPlayerDataSync, PlayerDataSync>();
+        var earlier = host.Get<UcPlayerRegistViewModel>();
+        var later = host.Get<UcPlayerRegistViewModel>();
+        var (earlierList, laterList) = (earlier.PlayerDatas, later.PlayerDatas);
+
+        host.Get<IPlayerDataSync>().DataSync = true;
+
+        Assert.Same(earlierList, earlier.PlayerDatas);
+        Assert.NotSame(laterList, later.PlayerDatas);
     }
 }

@@ -60,10 +60,12 @@ namespace TMApp.ViewModels
             // Reset before subscribing so an earlier sync flag does not fire a reload straight
             // away; the handler reloads on any property change of the sync object.
             PlayerDataSync.DataSync = false;
-            // Detach before attaching so that calling Initialize again never leaves two
-            // subscriptions, which would reload the list twice per change.
-            PlayerDataSync.PropertyChanged -= PlayerDataSync_PropertyChanged;
-            PlayerDataSync.PropertyChanged += PlayerDataSync_PropertyChanged;
+            // Detach the handler attached last before attaching this one's: the previous visit's
+            // view model, which the region let go without telling it, or this one's when
+            // Initialize runs again. Only the shown list then reloads per change.
+            PlayerDataSync.PropertyChanged -= syncHandler;
+            syncHandler = PlayerDataSync_PropertyChanged;
+            PlayerDataSync.PropertyChanged += syncHandler;
             try
             {
                 if (BaseSetting.UseClass == UseClassStatus.Use)
@@ -94,6 +96,11 @@ namespace TMApp.ViewModels
         #endregion // Initialzie
         #region BaseClass Propperty
         private ObservableCollection<IPlayerData> playerData = new ObservableCollection<IPlayerData>();
+        /// <summary>
+        /// The sync handler attached last. Each visit builds a new view model (KeepAlive = false),
+        /// so Initialize detaches the previous one's handler through this field.
+        /// </summary>
+        private static PropertyChangedEventHandler syncHandler;
         #endregion
         #region Contructor
         public UcPlayerListViewModel()
@@ -231,12 +238,13 @@ namespace TMApp.ViewModels
                                 // highest number plus one, e.g. existing 1, 2 and 5 give 6. Gaps
                                 // left by deletions are not reused.
                                 int playerNo = 1;
-                                if (PlayerDatas.Count > 0)
+                                var storedPlayers = PlayerDataMethod.GetPlayerData();
+                                if (storedPlayers.Count > 0)
                                 {
-                                    // The maximum is taken over PlayerDatas, which may be filtered
-                                    // to play-off players, so it can be lower than the highest
-                                    // stored number.
-                                    playerNo = PlayerDatas.Max(x => x.PlayerNo) + 1;
+                                    // The maximum is taken over all stored players, since
+                                    // PlayerDatas may be filtered to play-off players and miss the
+                                    // highest number.
+                                    playerNo = storedPlayers.Max(x => x.PlayerNo) + 1;
                                 }
                                 playerData.PlayerNo = playerNo;
                             }
@@ -256,9 +264,12 @@ namespace TMApp.ViewModels
                         }
 
                         // Both lists are reloaded, since a save or delete can change players and
-                        // slots alike.
+                        // slots alike, and the actions that depend on them are recomputed.
                         PlayerDatas = GetPlayerData();
                         BoxDatas = BoxDataMethod.GetW1BoxData();
+                        CanExecutePlayerAllDeleteCommand();
+                        CanExecutePlayerAutoSetCommand();
+                        CanExecuteKumiClearCommand();
                     }
                 }
             });
@@ -318,11 +329,12 @@ namespace TMApp.ViewModels
                 if (box.FreeSpace == FreeSpace.NotFreeSpace &&
                     box.PlayerNo != Consts.PlayerNotSet)
                 {
-                    var playerData1 = PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo);
+                    // A slot may hold a player outside PlayerDatas, for instance one hidden by the
+                    // play-off filter; such a player is read from storage and reset as well.
+                    var playerData1 = PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo)
+                        ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(x => x.PlayerNo == box.PlayerNo);
                     if (playerData1 == null)
                     {
-                        // A slot may hold a player outside PlayerDatas, for instance one hidden by
-                        // the play-off filter; such a player is skipped and keeps its group data.
                         continue;
                     }
                     playerData1.Kumi = null;
@@ -493,7 +505,9 @@ namespace TMApp.ViewModels
             {
                 return;
             }
-            var playerData = PlayerDatas.FirstOrDefault(x => x.PlayerNo == boxData.PlayerNo);
+            // A player hidden by the play-off filter is read from storage.
+            var playerData = PlayerDatas.FirstOrDefault(x => x.PlayerNo == boxData.PlayerNo)
+                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(x => x.PlayerNo == boxData.PlayerNo);
 
             if (playerData != null)
             {
@@ -585,7 +599,9 @@ namespace TMApp.ViewModels
         private void PlayerClearBox(IBoxData boxData, FreeSpace freeFlag = FreeSpace.NotFreeSpace)
         {
             Log4netExtentions.MethodStart(Log);
-            var playerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == boxData.PlayerNo);
+            // A player hidden by the play-off filter is read from storage.
+            var playerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == boxData.PlayerNo)
+                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == boxData.PlayerNo);
             if (playerData != null)
             {
                 playerData.Kumi = null;
@@ -694,7 +710,9 @@ namespace TMApp.ViewModels
                     if (targetBox.PlayerNo != Consts.PlayerNotSet &&
                         targetBox.PlayerNo != dragPlayer.PlayerNo)
                     {
-                        var oldPlayerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
+                        // A player hidden by the play-off filter is read from storage.
+                        var oldPlayerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo)
+                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
                         if (oldPlayerData != null)
                         {
                             oldPlayerData.Kumi = null;
@@ -733,13 +751,14 @@ namespace TMApp.ViewModels
                 {
                     if (dropInfo.Data is IBoxData dragBox)
                     {
-                        // Box to box swap: either slot may be empty, and players are looked up in
-                        // the possibly filtered list.
-                        IPlayerData TargetPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
-                        IPlayerData DragPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == dragBox.PlayerNo);
+                        // Box to box swap: either slot may be empty. Players are looked up in the
+                        // possibly filtered list, and one hidden by the play-off filter in storage.
+                        IPlayerData TargetPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo)
+                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
+                        IPlayerData DragPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == dragBox.PlayerNo)
+                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == dragBox.PlayerNo);
 
-                        // Two empty slots, or slots whose players are both outside the list, give
-                        // nothing to swap.
+                        // Two empty slots give nothing to swap.
                         if (TargetPlayer == null && DragPlayer == null)
                         {
                             return;

@@ -85,10 +85,12 @@ namespace TMApp.ViewModels
             // DataSync is reset before the handler is attached, so this assignment does not
             // trigger a reload.
             this.PlayerDataSync.DataSync = false;
-            // Removing the handler before adding it keeps it attached only once, even if
-            // Initialize runs again on the same instance.
-            this.PlayerDataSync.PropertyChanged -= this.PlayerDataSync_PropertyChanged;
-            this.PlayerDataSync.PropertyChanged += this.PlayerDataSync_PropertyChanged;
+            // Removing the handler attached last before adding this one's keeps a single handler:
+            // the previous visit's view model, which the region let go without telling it, or this
+            // one's when Initialize runs again.
+            this.PlayerDataSync.PropertyChanged -= syncHandler;
+            syncHandler = this.PlayerDataSync_PropertyChanged;
+            this.PlayerDataSync.PropertyChanged += syncHandler;
 
             try
             {
@@ -106,8 +108,9 @@ namespace TMApp.ViewModels
                 //組情報
                 this.BoxDatas = BoxDataMethod?.GetW1BoxData();
 
-                // These handlers are tied to the collection instances loaded here. A later reload
-                // assigns new instances, which is why PlayerDataSync_PropertyChanged calls the
+                // These handlers are tied to the collection instances loaded here; the PlayerDatas
+                // setter also moves its handler to each later collection. A reload raises no
+                // collection change, which is why PlayerDataSync_PropertyChanged calls the
                 // CanExecute helpers itself.
                 this.PlayerDatas.CollectionChanged -= this.PlayerDatas_CollectionChanged;
                 this.PlayerDatas.CollectionChanged += this.PlayerDatas_CollectionChanged;
@@ -136,6 +139,12 @@ namespace TMApp.ViewModels
 
         private ObservableCollection<IBoxData> boxData = [];
         private ObservableCollection<IPlayerLank> playerLanks = [];
+
+        /// <summary>
+        /// The sync handler attached last. Each visit builds a new view model (KeepAlive = false),
+        /// so Initialize detaches the previous one's handler through this field.
+        /// </summary>
+        private static System.ComponentModel.PropertyChangedEventHandler syncHandler;
 
         /// <summary>
         /// The list returned by the player-select dialog under selectPlayers.
@@ -271,7 +280,9 @@ namespace TMApp.ViewModels
                             // saved, and the box passes to the selected player.
                             if (wkBox.PlayerNo != Consts.PlayerNotSet && wkBox.PlayerNo != SelectPlayerData.PlayerNo)
                             {
-                                IPlayerData wkPData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == wkBox.PlayerNo);
+                                // A player hidden by the playoff filter is read from storage.
+                                IPlayerData wkPData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == wkBox.PlayerNo)
+                                    ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == wkBox.PlayerNo);
                                 wkPData.Kumi = null;
                                 wkPData.KumiOfNumber = null;
                                 wkPData.WinFlag = WinFlagType.Invalid;
@@ -404,13 +415,15 @@ namespace TMApp.ViewModels
         {
             Log.Info("PlayerDataAddCommand Start.");
             int lastPlayerNo = 1;
+            // All stored players count, including those the playoff filter hides from the list.
+            var storedPlayers = PlayerDataMethod.GetPlayerData();
 
-            if (this.PlayerDatas.Count > 0)
+            if (storedPlayers.Count > 0)
             {
                 // PlayerNo is one above the highest existing number, not the count. For example,
                 // numbers 1, 2 and 5 give 6, and an empty list gives 1. Gaps left by deletions are
                 // not reused.
-                lastPlayerNo = this.PlayerDatas.Max(x => x.PlayerNo) + 1;
+                lastPlayerNo = storedPlayers.Max(x => x.PlayerNo) + 1;
             }
 
             // Resolved through Unity, so the container supplies the concrete player type.
@@ -452,7 +465,7 @@ namespace TMApp.ViewModels
             this.NewPlayerKanaSei = "";
             this.NewPlayerKanaMei = "";
             this.NewPlayerHome = "";
-            this.newPlayerHomeKana = "";
+            this.NewPlayerHomeKana = "";
             // The form is reset for the next entry, and the class returns to
             // Consts.PlayerLankNotSet.
             this.NewPlayerKumi = null;
@@ -550,8 +563,9 @@ namespace TMApp.ViewModels
                     box.PlayerNo != Consts.PlayerNotSet)
                 {
                     // The player is looked up by the box's PlayerNo within the currently loaded
-                    // list.
-                    var selectPlayer = PlayerDatas.First(x => x.PlayerNo == box.PlayerNo);
+                    // list, and one hidden by the playoff filter in storage.
+                    var selectPlayer = PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo)
+                        ?? PlayerDataMethod.GetPlayerData().First(x => x.PlayerNo == box.PlayerNo);
 
                     selectPlayer.Kumi = null;
                     selectPlayer.KumiOfNumber = null;
@@ -786,7 +800,9 @@ namespace TMApp.ViewModels
             // An empty box has no player to update.
             if (to.PlayerNo != Consts.PlayerNotSet)
             {
-                var selectData = this.PlayerDatas.First(x => x.PlayerNo == to.PlayerNo);
+                // A player hidden by the playoff filter is read from storage.
+                var selectData = this.PlayerDatas.FirstOrDefault(x => x.PlayerNo == to.PlayerNo)
+                    ?? PlayerDataMethod.GetPlayerData().First(x => x.PlayerNo == to.PlayerNo);
                 selectData.Kumi = to.Kumi;
                 selectData.KumiOfNumber = to.BoxNo;
                 PlayerDataMethod.SaveValue(selectData);
@@ -800,7 +816,14 @@ namespace TMApp.ViewModels
         public ObservableCollection<IPlayerData> PlayerDatas
         {
             get { return playerData; }
-            private set { SetProperty(ref playerData, value); }
+            private set
+            {
+                // The change handler moves to each new collection, so adds and removes after a
+                // reload still recompute the all-delete and auto-set actions.
+                playerData.CollectionChanged -= this.PlayerDatas_CollectionChanged;
+                SetProperty(ref playerData, value);
+                playerData.CollectionChanged += this.PlayerDatas_CollectionChanged;
+            }
         }
 
         private DelegateCommand playoffFilterCommand;
@@ -965,7 +988,9 @@ namespace TMApp.ViewModels
         /// </summary>
         private void PlayerClearBox(FreeSpace freeFlag = FreeSpace.NotFreeSpace)
         {
-            var playerData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == SelectBoxData.PlayerNo);
+            // A player hidden by the playoff filter is read from storage.
+            var playerData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == SelectBoxData.PlayerNo)
+                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == SelectBoxData.PlayerNo);
 
             if (playerData is not null)
             {
