@@ -82,6 +82,27 @@ public class MatchProgressTests
         Assert.Equal(1, prints);
     }
     /// <summary>
+    /// "試合終了" is re-checked on each entered score, against that score: offered for 1 to 3, not
+    /// once both sides have 1.
+    /// </summary>
+    [Fact]
+    public void TheEndButtonIsReCheckedWithTheScoreJustEntered()
+    {
+        using var host = new TmAppHost();
+        TournamentPlay.Settings(host, "2S", 1);
+        TournamentPlay.AddPlayers(host, 2);
+        TournamentPlay.Place(host);
+        var card = (GameResult)TournamentPlay.Games(host, GetGameType.Yotei).Single();
+        var canEnd = new List<bool>();
+        card.GameEndBtnCommand.CanExecuteChanged += (_, _) => canEnd.Add(card.GameEndBtnCommand.CanExecute());
+
+        card.Point1Monitoring = 1;
+        card.Point2Monitoring = 3;
+        Assert.True(canEnd.Last());
+        card.Point2Monitoring = 1;
+        Assert.False(canEnd.Last());
+    }
+    /// <summary>
     /// Correcting a finished match's points (訂正) saves the points without moving the bracket
     /// again, so its loser keeps a single loss.
     /// </summary>

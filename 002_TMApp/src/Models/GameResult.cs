@@ -109,15 +109,15 @@ namespace TMApp.Models
         }
 
         /// <summary>
-        /// The home-name test reads the raw field, so a whitespace-only home name still appends the
-        /// brackets, around a null value.
+        /// The home-name test reads RefereeHomeName, so a whitespace-only home name appends no
+        /// brackets.
         /// </summary>
         public string DispRefereeName
         {
             get
             {
                 string ret = RefereeName;
-                if (!string.IsNullOrEmpty(refereeHomeName))
+                if (!string.IsNullOrEmpty(RefereeHomeName))
                 {
                     ret += " 【 " + RefereeHomeName + " 】";
                 }
@@ -208,11 +208,12 @@ namespace TMApp.Models
                 // the upper limit; null means no score entered and is kept.
                 if (value != null && value < 0)
                     value = 0;
-                // The backing field is set first so a change notice is raised and
-                // GameEndBtnCommand, which observes this property, re-checks whether it can run.
-                SetProperty(ref point1Monitoring, value);
+                // The detail's point and the validation are set before the backing field, so the
+                // change notice lets GameEndBtnCommand, which observes this property, and the getter
+                // see the new score.
                 gameResultDtls[0].Point = value;
                 ValidateProperty(value);
+                SetProperty(ref point1Monitoring, value);
             }
         }
         private int? point2Monitoring;
@@ -224,9 +225,9 @@ namespace TMApp.Models
             set {
                 if (value != null && value < 0)
                     value = 0;
-                SetProperty(ref point2Monitoring, value);
                 gameResultDtls[1].Point = value;
                 ValidateProperty(value);
+                SetProperty(ref point2Monitoring, value);
             }
         }
 

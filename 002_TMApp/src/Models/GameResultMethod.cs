@@ -340,6 +340,8 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                         ";
         // New games start at status 0, which the Yotei query counts as scheduled.
         var status = 0;
+        // A new game is not standby-called; a variable, since a literal 0 would bind the DbType overload.
+        var standbyCall = 0;
         var sqlParams = new System.Data.SQLite.SQLiteParameter[]
         {
             new("@Kumi", group),
@@ -349,7 +351,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
             new("@Box1", gameInfo_GameNumber.Box1.BoxNum),
             new("@Box2", gameInfo_GameNumber.Box2.BoxNum),
             new("@Status", status),
-            new("@StandbyCall", System.Data.DbType.AnsiString)
+            new("@StandbyCall", standbyCall)
         };
         ExecQuery(insertRec, sqlParams);
     }

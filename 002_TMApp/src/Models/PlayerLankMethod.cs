@@ -51,7 +51,6 @@ namespace TMApp.Models
         {
             List<IPlayerLank> playerLanks = new List<IPlayerLank>();
 
-            // The reader is disposed here, unlike GetPlayerLank, which leaves its reader open.
             using (SQLiteDataReader reader = SelectAll())
             {
                 while (reader.Read())
@@ -71,7 +70,7 @@ namespace TMApp.Models
         {
             try
             {
-                var reader = SelectAllData();
+                using var reader = SelectAllData();
 
                 List<IPlayerLank> playerLanks = new();
 

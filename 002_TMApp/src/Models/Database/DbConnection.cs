@@ -63,7 +63,7 @@ namespace TMApp.Models.Database
 			SQLiteConnection conn = new("Data Source=" + dbCommon.DataSource);
 			conn.Open();
 			string passwd = dbCommon.Passwd;
-			SQLiteCommand cmd = conn.CreateCommand();
+			using SQLiteCommand cmd = conn.CreateCommand();
 			cmd.CommandText = "SELECT quote($password);";
 			_ = cmd.Parameters.AddWithValue("$password", passwd);
 			var hashedPasswd = (string)cmd.ExecuteScalar();
@@ -78,10 +78,10 @@ namespace TMApp.Models.Database
 		/// </summary>
 		private static void SetPassword(IDbCommon dbCommon)
 		{
-			SQLiteConnection conn = new("Data Source=" + dbCommon.DataSource);
+			using SQLiteConnection conn = new("Data Source=" + dbCommon.DataSource);
 			conn.Open();
 			string passwd = dbCommon.Passwd;
-			SQLiteCommand cmd = conn.CreateCommand();
+			using SQLiteCommand cmd = conn.CreateCommand();
 			cmd.CommandText = "SELECT quote($password);";
 			_ = cmd.Parameters.AddWithValue("$password", passwd);
 			var hashedPasswd = (string)cmd.ExecuteScalar();
@@ -148,8 +148,8 @@ namespace TMApp.Models.Database
 					Open();
 				}
 				ES.OutputSQL(log, sql);
-				// Each call replaces the shared command field, so only the latest command is
-				// disposed on Close.
+				// Each call disposes the previous command before replacing the shared command field.
+				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 
@@ -178,6 +178,7 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
+				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				command.Parameters.Clear();
@@ -210,6 +211,7 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
+				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				// The reader stays tied to the shared connection; Close disposes it, so read
@@ -239,6 +241,7 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
+				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				command.Parameters.Clear();
