@@ -76,8 +76,8 @@ namespace TMApp.Models
             {
                 // === BaseSetting取得
                 using var reader = SelectAll();
-                // The loop keeps only the last row read, and it assigns a new object to the
-                // parameter, so the caller's instance is not updated by this method.
+                // The loop keeps only the last row read. The converter fills the container's
+                // IBaseSetting, a singleton, which is the instance the callers pass.
                 while (reader.Read())
                 {
                     // 引数のBaseSettingに値を入れる

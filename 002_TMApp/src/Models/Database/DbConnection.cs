@@ -148,8 +148,8 @@ namespace TMApp.Models.Database
 					Open();
 				}
 				ES.OutputSQL(log, sql);
-				// Each call disposes the previous command before replacing the shared command field.
-				command?.Dispose();
+				// Each call replaces the shared command field, so only the latest command is
+				// disposed on Close.
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 
@@ -178,7 +178,6 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
-				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				command.Parameters.Clear();
@@ -211,7 +210,6 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
-				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				// The reader stays tied to the shared connection; Close disposes it, so read
@@ -241,7 +239,6 @@ namespace TMApp.Models.Database
 				{
 					Open();
 				}
-				command?.Dispose();
 				command = connection!.CreateCommand();
 				command.CommandText = sql;
 				command.Parameters.Clear();
