@@ -76,4 +76,41 @@ public class BaseSettingTests
         var screen = host.Get<UcBaseSettingViewModel>();
         Assert.Equal(["2S", "4S"], screen.GameFormatLists.Select(x => x.GameFormat));
     }
+
+    /// <summary>
+    /// A saved format the screen does not offer (none yet, or 8S unlicensed) selects no format
+    /// and no remaining count.
+    /// </summary>
+    [Theory]
+    [InlineData(null)]
+    [InlineData("8S")]
+    public void ASavedFormatNotOfferedSelectsNoFormatAndNoRemainingCount(string format)
+    {
+        using var host = new TmAppHost();
+        host.NewFile();
+        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        host.Get<IBaseSetting>().GameFormat = format;
+        var screen = host.Get<UcBaseSettingViewModel>();
+        Assert.Equal((-1, -1), (screen.GameFormatListSelectIndex, screen.NokoriListSelectedIndex));
+    }
+
+    /// <summary>
+    /// Each visit to the settings screen builds its view model anew. Only the later one follows
+    /// the shared settings; the earlier one keeps its class editing off.
+    /// </summary>
+    [Fact]
+    public void AnEarlierSettingsScreenStopsFollowingTheSettings()
+    {
+        using var host = new TmAppHost();
+        host.NewFile();
+        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+
+        var earlier = host.Get<UcBaseSettingViewModel>();
+        var later = host.Get<UcBaseSettingViewModel>();
+        host.Get<IBaseSetting>().UseClass = UseClassStatus.Use;
+
+        Assert.Equal((false, true), (earlier.IsHandyEnabled, later.IsHandyEnabled));
+    }
 }

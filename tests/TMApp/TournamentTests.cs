@@ -1,5 +1,8 @@
 using System.Collections.ObjectModel;
+using Prism.Dialogs;
+using Tests.SpeakCtrl;
 using TMApp.Models;
+using Unity;
 using Xunit;
 
 namespace Tests.TMApp;
@@ -169,5 +172,49 @@ public class TournamentTests
         method.SaveValue(started);
         var next2 = games[1].GameResultDtls[0].BoxData;
         Assert.False(method.TorikeshiCheck(1, next2.NextWinGameNo, next2.NextLoseGameNo));
+    }
+
+    /// <summary>
+    /// Each visit to the bracket sheet builds its view model anew on the shared group selection.
+    /// When the group changes, only the later sheet is refilled; the earlier one keeps its group.
+    /// </summary>
+    [Theory]
+    [InlineData("2S")]
+    [InlineData("4S")]
+    [InlineData("8S")]
+    [InlineData("16S")]
+    [InlineData("32S")]
+    [InlineData("8W")]
+    [InlineData("16W")]
+    public void AnEarlierBracketSheetStopsFollowingTheGroup(string format)
+    {
+        using var host = new TmAppHost();
+        TournamentPlay.Settings(host, format, 1, groups: 2);
+        var fill = new CountingFill();
+        host.Container.RegisterSingleton<ITmSelect, TmSelect>();
+        host.Container.RegisterInstance<ITmPrintMethod>(fill);
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        host.Get<ITmSelect>().Kumi = 1;
+        var type = typeof(Consts).Assembly.GetType($"TMApp.ViewModels.Reports.UcTm{format.ToLowerInvariant()}ViewModel")!;
+
+        var earlier = (ITmExcelBlock)host.Container.Resolve(type);
+        var later = (ITmExcelBlock)host.Container.Resolve(type);
+        fill.Fills = 0;
+        host.Get<ITmSelect>().Kumi = 2;
+
+        Assert.Equal((1, "1", "2"), (fill.Fills, earlier.Kumi, later.Kumi));
+    }
+
+    /// <summary>Counts the sheet fills; the real fill sets the wait cursor, which needs WPF.</summary>
+    sealed class CountingFill : ITmPrintMethod
+    {
+        public int Fills { get; set; }
+
+        public void SetOutputData(ITmSelect tmSelect, IBaseSetting baseSetting, ObservableCollection<IGameResult> GameResult,
+            ObservableCollection<string> PlayerName, ObservableCollection<string> HomeName, ObservableCollection<KikenFlag> Kiken,
+            ObservableCollection<Result> LineBoxResult, ObservableCollection<Result> LineBoxNext,
+            ObservableCollection<FreeSpace> LineFreeSpace, ObservableCollection<Result> LineGameResult,
+            ObservableCollection<int> GameNoDisp, ObservableCollection<int?> Point, List<IBoxData> boxDatas,
+            List<IPlayerData> playerDatas) => Fills++;
     }
 }

@@ -33,9 +33,11 @@ internal class GameResultBehavior {
   /// </summary>
   private static void PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
     if (d is DataGridCell cell) {
-      // Only Win sets a brush; other values leave the background as it is.
+      // Win sets a pink brush; any other value clears it back to the cell's own background.
       if (GetGameResult(d) == Result.Win) {
         cell.Background = new SolidColorBrush(Colors.Pink);
+      } else {
+        cell.ClearValue(Control.BackgroundProperty);
       }
     }
   }

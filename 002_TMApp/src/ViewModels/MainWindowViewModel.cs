@@ -1293,8 +1293,8 @@ namespace TMApp.ViewModels
             }
             string savePath = filePath;
 
-            // リストの数が最大数を超えていたら超えた分を削除してから追加
-            if (AppSettings.UsedFiles.FilePath.Count > Consts.UsedFilesMax)
+            // リストの数が最大数に達していたら末尾を削除してから追加
+            if (AppSettings.UsedFiles.FilePath.Count >= Consts.UsedFilesMax)
             {
                 AppSettings.UsedFiles.FilePath.RemoveAt(AppSettings.UsedFiles.FilePath.Count - 1);
             }

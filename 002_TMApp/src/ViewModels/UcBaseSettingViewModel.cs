@@ -89,6 +89,15 @@ namespace TMApp.ViewModels
 		public IContainerProvider Container { get; set; }
 		[Dependency]
 		public IDialogService DialogService { get; set; }
+		/// <summary>
+		/// The AppStatus handler attached last. Each visit builds a new view model (KeepAlive =
+		/// false), so Initialize detaches the previous one's through this field.
+		/// </summary>
+		private static System.ComponentModel.PropertyChangedEventHandler appStatusHandler;
+		/// <summary>
+		/// The BaseSetting handler attached last, detached the same way.
+		/// </summary>
+		private static System.ComponentModel.PropertyChangedEventHandler baseSettingHandler;
 
 		/// <summary>
 		/// DIコンテナでの構築が完了した後に呼び出します。
@@ -105,12 +114,15 @@ namespace TMApp.ViewModels
 			SetIsHandyEnabled();
 
 			// プロパティの変更時にイベントを発生させます。
-			AppStatus.PropertyChanged -= AppStatusChange;
-			// Removing before adding keeps a second Initialize call from attaching the handler
-			// twice and running SetIsHandyEnabled twice per change.
-			AppStatus.PropertyChanged += AppStatusChange;
-			BaseSetting.PropertyChanged -= BaseSettingChange;
-			BaseSetting.PropertyChanged += BaseSettingChange;
+			// Detach the handlers attached last before attaching this one's: the previous visit's
+			// screen, which the region let go, or this one's when Initialize runs again. Only the
+			// shown screen then follows the status and settings.
+			AppStatus.PropertyChanged -= appStatusHandler;
+			appStatusHandler = AppStatusChange;
+			AppStatus.PropertyChanged += appStatusHandler;
+			BaseSetting.PropertyChanged -= baseSettingHandler;
+			baseSettingHandler = BaseSettingChange;
+			BaseSetting.PropertyChanged += baseSettingHandler;
 
 			// クラスリストを取得する
 			PlayerLanks = PlayerLankMethod.GetPlayerLank(LankDoubleCheck, PointDoubleCheck);
@@ -294,9 +306,8 @@ namespace TMApp.ViewModels
 		/// </summary>
 		public int NokoriListSelectedIndex
 		{
-			// Throws when BaseSetting.GameFormat matches no entry, because
-			// GameFormatListSelectIndex then returns -1 and the list indexer rejects it.
-			get { return GameFormatLists[GameFormatListSelectIndex].Remainings.FindIndex(x => x == BaseSetting.Remaining);  }
+			// -1 when BaseSetting.GameFormat matches no entry (GameFormatListSelectIndex is then -1).
+			get { return GameFormatLists.ElementAtOrDefault(GameFormatListSelectIndex)?.Remainings.FindIndex(x => x == BaseSetting.Remaining) ?? -1;  }
 			set { SetProperty(ref nokoriListSelectedIndex, value); }
 		}
 		private int nokoriListSelectedIndex;

@@ -53,6 +53,11 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
     private List<IPlayerData> playerDatas;
 
     private readonly ITmPrintMethod tmPrintMethod;
+    /// <summary>
+    /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
+    /// so the next on-screen sheet detaches the previous one's through this field.
+    /// </summary>
+    private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
     /// <summary>
     /// 選択情報
@@ -200,10 +205,11 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
         // stays fixed at the values from construction.
         if (TmSelect?.Print == false)
         {
-            // Removing before adding keeps a single handler attached, so one selection change
-            // never triggers SetOutputData twice.
-            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+            // Detach the handler the previous visit's sheet attached before attaching this one's,
+            // so only the shown sheet is refilled per change.
+            TmSelect.PropertyChanged -= selectHandler;
+            selectHandler = TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += selectHandler;
         }
     }
     /// <summary>

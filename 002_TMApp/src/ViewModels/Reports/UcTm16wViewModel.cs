@@ -34,6 +34,11 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
     private readonly IGameResultMethod GameResultMethod;
 
     private readonly ITmPrintMethod TmPrintMethod;
+    /// <summary>
+    /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
+    /// so the next on-screen sheet detaches the previous one's through this field.
+    /// </summary>
+    private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
     /// <summary>
     /// 全権取得終了後保存用
@@ -199,9 +204,11 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
         // construction.
         if (TmSelect?.Print == false)
         {
-            // Removing before adding makes sure only one handler is ever attached.
-            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+            // Detach the handler the previous visit's sheet attached before attaching this one's,
+            // so only the shown sheet is refilled per change.
+            TmSelect.PropertyChanged -= selectHandler;
+            selectHandler = TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += selectHandler;
         }
     }
     /// <summary>

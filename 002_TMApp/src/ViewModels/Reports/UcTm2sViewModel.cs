@@ -54,6 +54,11 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
     private List<IPlayerData> playerDatas;
 
     private readonly ITmPrintMethod tmPrintMethod;
+    /// <summary>
+    /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
+    /// so the next on-screen sheet detaches the previous one's through this field.
+    /// </summary>
+    private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
     /// <summary>
     /// 選択情報
@@ -205,9 +210,11 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
         // Only non-print instances follow selection changes; a print instance is filled once.
         if (TmSelect?.Print == false)
         {
-            // Unsubscribing first prevents a duplicate handler from being attached.
-            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+            // Detach the handler the previous visit's sheet attached before attaching this one's,
+            // so only the shown sheet is refilled per change.
+            TmSelect.PropertyChanged -= selectHandler;
+            selectHandler = TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += selectHandler;
         }
     }
     /// <summary>

@@ -32,6 +32,11 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
     private List<IBoxData> boxDatas;
     private List<IPlayerData> playerDatas;
     private readonly ITmPrintMethod tmPrintMethod;
+    /// <summary>
+    /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
+    /// so the next on-screen sheet detaches the previous one's through this field.
+    /// </summary>
+    private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
     public ITmSelect TmSelect { get; set; }
 
@@ -127,12 +132,14 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         InitValue();
         SetOutputData();
 
-        // Only the screen instance follows group changes; printing keeps its data. Unsubscribing
-        // first prevents a double subscription.
+        // Only the screen instance follows group changes; printing keeps its data.
         if (TmSelect?.Print == false)
         {
-            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+            // Detach the handler the previous visit's sheet attached before attaching this one's,
+            // so only the shown sheet is refilled per change.
+            TmSelect.PropertyChanged -= selectHandler;
+            selectHandler = TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += selectHandler;
         }
     }
 

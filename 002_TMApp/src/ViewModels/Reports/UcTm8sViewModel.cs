@@ -32,6 +32,11 @@ public class UcTm8sViewModel : BindableBase, ITmExcelBlock
     private List<IBoxData> boxDatas;
     private List<IPlayerData> playerDatas;
     private readonly ITmPrintMethod tmPrintMethod;
+    /// <summary>
+    /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
+    /// so the next on-screen sheet detaches the previous one's through this field.
+    /// </summary>
+    private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
     public ITmSelect TmSelect { get; set; }
 
@@ -143,11 +148,13 @@ public class UcTm8sViewModel : BindableBase, ITmExcelBlock
         SetOutputData();
 
         // Only the on-screen copy tracks group changes; a print instance keeps its snapshot.
-        // Removing the handler first avoids attaching it twice.
         if (TmSelect?.Print == false)
         {
-            TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-            TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+            // Detach the handler the previous visit's sheet attached before attaching this one's,
+            // so only the shown sheet is refilled per change.
+            TmSelect.PropertyChanged -= selectHandler;
+            selectHandler = TmSelect_PropertyChanged;
+            TmSelect.PropertyChanged += selectHandler;
         }
     }
 

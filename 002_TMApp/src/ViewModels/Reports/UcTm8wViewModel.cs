@@ -42,6 +42,11 @@ namespace TMApp.ViewModels.Reports
         List<IBoxData> boxDatas;
         List<IPlayerData> playerDatas;
         readonly ITmPrintMethod tmPrintMethod;
+        /// <summary>
+        /// The selection handler attached last. Each visit builds a new sheet (KeepAlive =
+        /// false), so the next on-screen sheet detaches the previous one's through this field.
+        /// </summary>
+        private static System.ComponentModel.PropertyChangedEventHandler selectHandler;
 
         public ITmSelect TmSelect { get; set; }
 
@@ -131,12 +136,14 @@ namespace TMApp.ViewModels.Reports
             InitValue();
             SetOutputData();
 
-            // Only the on-screen copy subscribes; the print copy draws once. The handler is
-            // removed first so it is never added twice.
+            // Only the on-screen copy subscribes; the print copy draws once.
             if (TmSelect?.Print == false)
             {
-                TmSelect.PropertyChanged -= TmSelect_PropertyChanged;
-                TmSelect.PropertyChanged += TmSelect_PropertyChanged;
+                // Detach the handler the previous visit's sheet attached before attaching this
+                // one's, so only the shown sheet is refilled per change.
+                TmSelect.PropertyChanged -= selectHandler;
+                selectHandler = TmSelect_PropertyChanged;
+                TmSelect.PropertyChanged += selectHandler;
             }
 
         }
