@@ -1781,10 +1781,13 @@ namespace TMApp.ViewModels
                 string outputFolder = dlg.FileName;                                                     //選択したフォルダ
                 string outputFile = Path.Combine(outputFolder, "TmApp.zip");                            //圧縮ファイル
                 string logPath = Path.Combine(Consts.LocalAppDirPath(), "TM-App.log");                  //ログパス
-                string logPathForSave = Path.Combine(outputFolder, "TM-App.log");                       //保存用のログパス
+                // The copies go to a folder of their own, so no file of the user's folder is
+                // overwritten or deleted.
+                string tempFolder = Directory.CreateTempSubdirectory().FullName;                      //一時フォルダ
+                string logPathForSave = Path.Combine(tempFolder, "TM-App.log");                         //保存用のログパス
                 // With no file open, this is empty and only the log is archived.
                 string dataPathForSave = StringExtentions.IsNullOrEmpty(DataSource) ? ""
-                    : Path.Combine(outputFolder, Path.GetFileName(DataSource));                         //保存用の試合データパス
+                    : Path.Combine(tempFolder, Path.GetFileName(DataSource));                           //保存用の試合データパス
                 try
                 {
                     // ログファイルはファイルがのコピーをしてから圧縮する
@@ -1833,6 +1836,7 @@ namespace TMApp.ViewModels
                     {
                         File.Delete(dataPathForSave);
                     }
+                    Directory.Delete(tempFolder);
                 }
             }
             else
