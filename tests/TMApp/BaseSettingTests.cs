@@ -62,6 +62,16 @@ public class BaseSettingTests
         Assert.Empty(setting.GetErrors(field));
     }
 
+    /// <summary>A new file, and the licence method and dialogs the settings screen takes, registered as App registers them.</summary>
+    static TmAppHost ScreenHost()
+    {
+        var host = new TmAppHost();
+        host.NewFile();
+        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
+        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        return host;
+    }
+
     /// <summary>
     /// The licence gate, through the built stand-in library, which refuses every key: unlicensed,
     /// the settings screen offers only the 2S and 4S formats.
@@ -69,10 +79,7 @@ public class BaseSettingTests
     [Fact]
     public void UnlicensedTheSettingsScreenOffersOnlyTwoAndFourPlayerFormats()
     {
-        using var host = new TmAppHost();
-        host.NewFile();
-        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
-        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        using var host = ScreenHost();
         var screen = host.Get<UcBaseSettingViewModel>();
         Assert.Equal(["2S", "4S"], screen.GameFormatLists.Select(x => x.GameFormat));
     }
@@ -86,10 +93,7 @@ public class BaseSettingTests
     [InlineData("8S")]
     public void ASavedFormatNotOfferedSelectsNoFormatAndNoRemainingCount(string format)
     {
-        using var host = new TmAppHost();
-        host.NewFile();
-        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
-        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        using var host = ScreenHost();
         host.Get<IBaseSetting>().GameFormat = format;
         var screen = host.Get<UcBaseSettingViewModel>();
         Assert.Equal((-1, -1), (screen.GameFormatListSelectIndex, screen.NokoriListSelectedIndex));
@@ -102,10 +106,7 @@ public class BaseSettingTests
     [Fact]
     public void AnEarlierSettingsScreenStopsFollowingTheSettings()
     {
-        using var host = new TmAppHost();
-        host.NewFile();
-        host.Container.RegisterSingleton<ILicenseMethod, LicenseMethod>();
-        host.Container.RegisterInstance<IDialogService>(new RecordingDialogs());
+        using var host = ScreenHost();
 
         var earlier = host.Get<UcBaseSettingViewModel>();
         var later = host.Get<UcBaseSettingViewModel>();

@@ -161,6 +161,14 @@ namespace TMApp.ViewModels
             }
             return collection;
         }
+
+        /// <summary>
+        /// The player of the number from the shown list, or from storage when the play-off filter
+        /// hides it; null when there is none.
+        /// </summary>
+        private IPlayerData FindPlayer(int playerNo)
+            => PlayerDatas.FirstOrDefault(p => p.PlayerNo == playerNo)
+                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == playerNo);
         #endregion
         #region Command
         #region Box Command
@@ -331,8 +339,7 @@ namespace TMApp.ViewModels
                 {
                     // A slot may hold a player outside PlayerDatas, for instance one hidden by the
                     // play-off filter; such a player is read from storage and reset as well.
-                    var playerData1 = PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo)
-                        ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(x => x.PlayerNo == box.PlayerNo);
+                    var playerData1 = FindPlayer(box.PlayerNo);
                     if (playerData1 == null)
                     {
                         continue;
@@ -505,9 +512,7 @@ namespace TMApp.ViewModels
             {
                 return;
             }
-            // A player hidden by the play-off filter is read from storage.
-            var playerData = PlayerDatas.FirstOrDefault(x => x.PlayerNo == boxData.PlayerNo)
-                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(x => x.PlayerNo == boxData.PlayerNo);
+            var playerData = FindPlayer(boxData.PlayerNo);
 
             if (playerData != null)
             {
@@ -599,9 +604,7 @@ namespace TMApp.ViewModels
         private void PlayerClearBox(IBoxData boxData, FreeSpace freeFlag = FreeSpace.NotFreeSpace)
         {
             Log4netExtentions.MethodStart(Log);
-            // A player hidden by the play-off filter is read from storage.
-            var playerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == boxData.PlayerNo)
-                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == boxData.PlayerNo);
+            var playerData = FindPlayer(boxData.PlayerNo);
             if (playerData != null)
             {
                 playerData.Kumi = null;
@@ -710,9 +713,7 @@ namespace TMApp.ViewModels
                     if (targetBox.PlayerNo != Consts.PlayerNotSet &&
                         targetBox.PlayerNo != dragPlayer.PlayerNo)
                     {
-                        // A player hidden by the play-off filter is read from storage.
-                        var oldPlayerData = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo)
-                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
+                        var oldPlayerData = FindPlayer(targetBox.PlayerNo);
                         if (oldPlayerData != null)
                         {
                             oldPlayerData.Kumi = null;
@@ -753,10 +754,8 @@ namespace TMApp.ViewModels
                     {
                         // Box to box swap: either slot may be empty. Players are looked up in the
                         // possibly filtered list, and one hidden by the play-off filter in storage.
-                        IPlayerData TargetPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo)
-                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == targetBox.PlayerNo);
-                        IPlayerData DragPlayer = PlayerDatas.FirstOrDefault(p => p.PlayerNo == dragBox.PlayerNo)
-                            ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == dragBox.PlayerNo);
+                        IPlayerData TargetPlayer = FindPlayer(targetBox.PlayerNo);
+                        IPlayerData DragPlayer = FindPlayer(dragBox.PlayerNo);
 
                         // Two empty slots give nothing to swap.
                         if (TargetPlayer == null && DragPlayer == null)

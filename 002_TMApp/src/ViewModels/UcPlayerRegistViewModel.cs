@@ -216,6 +216,14 @@ namespace TMApp.ViewModels
             return retValue;
         }
 
+        /// <summary>
+        /// The player of the number from the shown list, or from storage when the play-off filter
+        /// hides it; null when there is none.
+        /// </summary>
+        private IPlayerData FindPlayer(int playerNo)
+            => PlayerDatas.FirstOrDefault(p => p.PlayerNo == playerNo)
+                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == playerNo);
+
         private DelegateCommand dgPlayerRowEditEnding;
         public DelegateCommand DgPlayerRowEditEnding
         {
@@ -280,9 +288,7 @@ namespace TMApp.ViewModels
                             // saved, and the box passes to the selected player.
                             if (wkBox.PlayerNo != Consts.PlayerNotSet && wkBox.PlayerNo != SelectPlayerData.PlayerNo)
                             {
-                                // A player hidden by the playoff filter is read from storage.
-                                IPlayerData wkPData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == wkBox.PlayerNo)
-                                    ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == wkBox.PlayerNo);
+                                IPlayerData wkPData = this.FindPlayer(wkBox.PlayerNo);
                                 wkPData.Kumi = null;
                                 wkPData.KumiOfNumber = null;
                                 wkPData.WinFlag = WinFlagType.Invalid;
@@ -564,8 +570,7 @@ namespace TMApp.ViewModels
                 {
                     // The player is looked up by the box's PlayerNo within the currently loaded
                     // list, and one hidden by the playoff filter in storage.
-                    var selectPlayer = PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo)
-                        ?? PlayerDataMethod.GetPlayerData().First(x => x.PlayerNo == box.PlayerNo);
+                    var selectPlayer = FindPlayer(box.PlayerNo);
 
                     selectPlayer.Kumi = null;
                     selectPlayer.KumiOfNumber = null;
@@ -800,9 +805,7 @@ namespace TMApp.ViewModels
             // An empty box has no player to update.
             if (to.PlayerNo != Consts.PlayerNotSet)
             {
-                // A player hidden by the playoff filter is read from storage.
-                var selectData = this.PlayerDatas.FirstOrDefault(x => x.PlayerNo == to.PlayerNo)
-                    ?? PlayerDataMethod.GetPlayerData().First(x => x.PlayerNo == to.PlayerNo);
+                var selectData = this.FindPlayer(to.PlayerNo);
                 selectData.Kumi = to.Kumi;
                 selectData.KumiOfNumber = to.BoxNo;
                 PlayerDataMethod.SaveValue(selectData);
@@ -988,9 +991,7 @@ namespace TMApp.ViewModels
         /// </summary>
         private void PlayerClearBox(FreeSpace freeFlag = FreeSpace.NotFreeSpace)
         {
-            // A player hidden by the playoff filter is read from storage.
-            var playerData = this.PlayerDatas.FirstOrDefault(p => p.PlayerNo == SelectBoxData.PlayerNo)
-                ?? PlayerDataMethod.GetPlayerData().FirstOrDefault(p => p.PlayerNo == SelectBoxData.PlayerNo);
+            var playerData = this.FindPlayer(SelectBoxData.PlayerNo);
 
             if (playerData is not null)
             {
