@@ -43,7 +43,7 @@ namespace SpeakCtrlRpc.ViewModels
             Server server = new Server();
             server.Services.Add(SpeakCtrlRpcService.SpeakCtrlRpc.BindService(speakCtrlService));
             // Listens only on localhost port 55001 without TLS, so only local clients can connect.
-            server.Ports.Add(new ServerPort("localhost", 55001, ServerCredentials.Insecure));
+            server.Ports.Add(new ServerPort("localhost", Consts.ServicePortNo, ServerCredentials.Insecure));
 
             this.SpeakCtrlServer = server;
             SpeakCtrlServer.Start();
