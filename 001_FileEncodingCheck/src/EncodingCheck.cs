@@ -57,10 +57,9 @@ public static class EncodingCheck
 
             // Any other detected name leaves the empty string, so callers get "" for unsupported
             // encodings.
-            encname = SendString;
         }
 
-        return encname;
+        return SendString;
     }
 
 
