@@ -252,9 +252,8 @@ namespace SpeakCtrl.Models
                     { "IconType", 3 },
                     { "ButtonType", (int)DialogButtonType.Ok },
                 };
-                IDialogResult tempRet = new DialogResult(ButtonResult.Cancel);
                 // With no DialogService, no dialog is shown, but the method still returns false.
-                DialogService?.ShowDialog("UcMessage", dialogParam, (ret) => { tempRet = ret; });
+                DialogService?.ShowDialog("UcMessage", dialogParam, (ret) => { });
 
                 return false;
             }
