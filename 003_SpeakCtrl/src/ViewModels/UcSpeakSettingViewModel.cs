@@ -140,7 +140,7 @@ namespace SpeakCtrl.ViewModels
         public ObservableCollection<string> Items
         {
             get { return items; }
-            private set { SetProperty<ObservableCollection<string>>(ref items, value); }
+            private set { SetProperty(ref items, value); }
         }
 
         private ObservableCollection<string> patternNames;
@@ -450,9 +450,8 @@ namespace SpeakCtrl.ViewModels
         {
             // A parameter that isn't a SpeakType does nothing. The defaults are the first
             // pattern's texts as they were read when the dialog opened.
-            if (parameter is SpeakType)
+            if (parameter is SpeakType speakType)
             {
-                var speakType = (SpeakType)parameter;
                 if (speakType == SpeakType.GameStart)
                 {
                     // Assigning through the property also writes the default text into the
@@ -484,9 +483,8 @@ namespace SpeakCtrl.ViewModels
         /// <param name="parameter">パラメータ</param>
         private async Task ExecuteTestSpeak(object parameter)
         {
-            if (parameter is SpeakType)
+            if (parameter is SpeakType speakType)
             {
-                var speakType = (SpeakType)parameter;
                 try
                 {
                     // Set before the await and reset in finally, so the command becomes available
