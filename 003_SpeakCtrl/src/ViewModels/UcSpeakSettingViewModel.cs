@@ -698,9 +698,8 @@ namespace SpeakCtrl.ViewModels
             // the dialog opened.
             SpeakCtrlSettingsMethod.SaveSettings(settingPath, speakCtrlSettings);
 
-            var result = new DialogResult(ButtonResult.OK);
             // Closes with OK only after the check and the save have both run.
-            RequestClose.Invoke(result);
+            RequestClose.Invoke(new DialogResult(ButtonResult.OK));
         }
 
         /// <summary>
@@ -748,8 +747,7 @@ namespace SpeakCtrl.ViewModels
         private void ExecuteCloseCommand()
         {
             // Cancel closes without saving; edits remain only in this instance's pattern list.
-            var result = new DialogResult(ButtonResult.Cancel);
-            RequestClose.Invoke(result);
+            RequestClose.Invoke(new DialogResult(ButtonResult.Cancel));
         }
 
         /// <summary>
