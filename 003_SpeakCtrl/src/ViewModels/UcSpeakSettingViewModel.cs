@@ -502,7 +502,7 @@ namespace SpeakCtrl.ViewModels
                     mbpa.Add("Text", "音声の再生に失敗しました。");
                     mbpa.Add("Title", Title);
                     mbpa.Add("IconType", 3);
-                    mbpa.Add("ButtonType", 0);
+                    mbpa.Add("ButtonType", (int)DialogButtonType.Ok);
                     DialogService?.ShowDialog("UcMessage", mbpa, (ret) => { });
                 }
                 finally
@@ -652,7 +652,7 @@ namespace SpeakCtrl.ViewModels
             mbpa.Add("Text", text);
             mbpa.Add("Title", Title);
             mbpa.Add("IconType", 2);
-            mbpa.Add("ButtonType", 1);
+            mbpa.Add("ButtonType", (int)DialogButtonType.OkCancel);
             DialogService?.ShowDialog("UcMessage", mbpa, (ret) =>
             {
                 if (ret.Result == ButtonResult.OK)
@@ -727,7 +727,7 @@ namespace SpeakCtrl.ViewModels
                 mbpa.Add("Text", errMsg);
                 mbpa.Add("Title", Title);
                 mbpa.Add("IconType", 3);
-                mbpa.Add("ButtonType", 0);
+                mbpa.Add("ButtonType", (int)DialogButtonType.Ok);
                 DialogService?.ShowDialog("UcMessage", mbpa, (ret) => { });
                 return false;
             }
@@ -815,7 +815,7 @@ namespace SpeakCtrl.ViewModels
                 mbpa.Add("Text", "VOICEVOX ENGINEへのアクセスに失敗しました。\r\nVOICEVOXは使用できません。");
                 mbpa.Add("Title", Title);
                 mbpa.Add("IconType", 3);
-                mbpa.Add("ButtonType", 0);
+                mbpa.Add("ButtonType", (int)DialogButtonType.Ok);
                 DialogService?.ShowDialog("UcMessage", mbpa, (ret) => { });
 
                 return false;
