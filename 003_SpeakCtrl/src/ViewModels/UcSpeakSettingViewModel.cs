@@ -570,11 +570,11 @@ namespace SpeakCtrl.ViewModels
                     var name = ret.Parameters.GetValue<string>("PatternName");
                     // A new pattern copies the first pattern, not the current one. The entered
                     // name is not compared with existing names, so duplicates are accepted.
-                    var temp = speakCtrlSettings[0].Clone();
-                    temp.PatternName = name;
+                    var pattern = speakCtrlSettings[0].Clone();
+                    pattern.PatternName = name;
                     // Both lists receive the new entry at the same position, which keeps the index
                     // pairing.
-                    speakCtrlSettings.Add(temp);
+                    speakCtrlSettings.Add(pattern);
                     PatternNames.Add(name);
                     // Selects the appended entry; for example, with three patterns the new one
                     // gets index 3.
