@@ -107,7 +107,7 @@ namespace SpeakCtrl.Models
         /// <summary>
         /// SpeakCtrlSettings クラスで使用し、棒読みちゃん制御の動作情報を保持します。
         /// </summary>
-        public SpeakCtrlStatus(log4net.ILog log, IDialogService dialogService, ISpeechPlayer speechPlayer, IVoicevoxEngineService engine, IVoicevoxService voicevox)
+        public SpeakCtrlStatus(ILog log, IDialogService dialogService, ISpeechPlayer speechPlayer, IVoicevoxEngineService engine, IVoicevoxService voicevox)
         {
             // 依存性プロパティのDIプロパティでは呼び出せない（上手くいかない）ので、
             // インスタンス化する際に、引数指定して初期化。
@@ -237,7 +237,7 @@ namespace SpeakCtrl.Models
                 }
                 return true;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 // On failure the error is logged, a message dialog is shown and false is returned.
                 // The speaker list stays empty, so RunSpeak falls back to Voicetext.

@@ -234,11 +234,11 @@ namespace SpeakCtrl.ViewModels
         /// The engine's speakers. SetVoiceSpeakers replaces the whole collection, and both speaker
         /// indexes point into it.
         /// </summary>
-        private ObservableCollection<VoiceVoxLibrary.IVoiceVoxSpeakerInfo> voiceSpeakers = new();
+        private ObservableCollection<IVoiceVoxSpeakerInfo> voiceSpeakers = new();
         /// <summary>
         /// ボイスキャラクターリストを取得・設定します。
         /// </summary>
-        public ObservableCollection<VoiceVoxLibrary.IVoiceVoxSpeakerInfo> VoiceSpeakers
+        public ObservableCollection<IVoiceVoxSpeakerInfo> VoiceSpeakers
         {
             get => voiceSpeakers;
             set => SetProperty(ref voiceSpeakers, value);

@@ -22,7 +22,7 @@ namespace SpeakCtrl.Views
             //*---------------------------*
             //* 画面の位置を設定
             //*---------------------------*
-            System.Windows.Window parentWindow = Window.GetWindow(this);
+            Window parentWindow = Window.GetWindow(this);
             parentWindow.WindowStartupLocation = WindowStartupLocation.Manual;
             parentWindow.Top = 0;
             // Uses the panel's own width of 300 rather than the window's, plus a margin of 10; on
