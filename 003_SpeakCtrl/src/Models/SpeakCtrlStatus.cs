@@ -278,10 +278,10 @@ namespace SpeakCtrl.Models
                 // Both indexes must be within range of the loaded list and of that speaker's
                 // styles. Example: speaker index 2 and style index 0 pick the first style of the
                 // third speaker, and that style's id is passed to the player.
-                var speaker = VoiceSpeakers[VoiceVoxSpeakerIdx].styles[VoiceVoxSpeakerStyleIdx];
+                var speakerStyle = VoiceSpeakers[VoiceVoxSpeakerIdx].styles[VoiceVoxSpeakerStyleIdx];
 
                 // VOICEVOXの発声処理
-                await VoicevoxService.PlayAsync(Wording, speaker.id);
+                await VoicevoxService.PlayAsync(Wording, speakerStyle.id);
             }
 
         }
