@@ -241,10 +241,10 @@ public partial class App : PrismApplication
         // ロガー获取.
         var log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType!);
 
-        if (((Hierarchy)log.Logger.Repository).Root.GetAppender("FileAppender") is FileAppender A)
+        if (((Hierarchy)log.Logger.Repository).Root.GetAppender("FileAppender") is FileAppender fileAppender)
         {
-            A.File = Path.Combine(Consts.LocalAppDirPath(), "TM-App.log");
-            A.ActivateOptions();
+            fileAppender.File = Path.Combine(Consts.LocalAppDirPath(), "TM-App.log");
+            fileAppender.ActivateOptions();
         }
         return log;
     }
