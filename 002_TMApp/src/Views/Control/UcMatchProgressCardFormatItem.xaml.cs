@@ -11,15 +11,15 @@ namespace TMApp.Views.Control {
     /// The registered name is GameType, matching the CLR wrapper that XAML binds through. The
     /// default is Yotei.
     /// </summary>
-    public static readonly DependencyProperty StepsProperty = DependencyProperty.Register("GameType", typeof(GetGameType), typeof(UcMatchProgressCardFormatItem),
+    public static readonly DependencyProperty GameTypeProperty = DependencyProperty.Register("GameType", typeof(GetGameType), typeof(UcMatchProgressCardFormatItem),
       new PropertyMetadata(GetGameType.Yotei));
 
     /// <summary>
     /// The wrapper must only get and set the value, because bindings bypass it.
     /// </summary>
     public GetGameType GameType {
-      get { return (GetGameType)GetValue(StepsProperty); }
-      set { SetValue(StepsProperty, value); }
+      get { return (GetGameType)GetValue(GameTypeProperty); }
+      set { SetValue(GameTypeProperty, value); }
     }
 
     public UcMatchProgressCardFormatItem() {
