@@ -270,8 +270,7 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
         for (int i = 0; i <= 31; i++)
         {
             PlayerName.Add("");
-            FreeSpace free = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(free);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
             Kiken.Add(KikenFlag.Normal);
         }
 

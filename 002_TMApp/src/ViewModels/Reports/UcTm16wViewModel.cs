@@ -266,8 +266,7 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
         for (int i = 0; i <= 63; i++)
         {
             PlayerName.Add("");
-            FreeSpace free = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(free);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
             Kiken.Add(KikenFlag.Normal);
         }
 

@@ -268,8 +268,7 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
         for (int i = 0; i <= 3; i++)
         {
             PlayerName.Add("");
-            FreeSpace free = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(free);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
             Kiken.Add(KikenFlag.Normal);
         }
 

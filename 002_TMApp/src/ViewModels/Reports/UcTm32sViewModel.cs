@@ -187,8 +187,7 @@ public class UcTm32sViewModel : BindableBase, ITmExcelBlock
         for (int index = 0; index <= 63; index++)
         {
             PlayerName.Add($"");
-            var freeSpace = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(freeSpace);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
 
             Kiken.Add(KikenFlag.Normal);
         }

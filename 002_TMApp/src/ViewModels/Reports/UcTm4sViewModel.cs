@@ -183,8 +183,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         for (int index = 0; index <= 7; index++)
         {
             PlayerName.Add($"");
-            var freeSpace = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(freeSpace);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
 
             Kiken.Add(KikenFlag.Normal);
         }

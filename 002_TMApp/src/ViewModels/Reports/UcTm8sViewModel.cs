@@ -199,8 +199,7 @@ public class UcTm8sViewModel : BindableBase, ITmExcelBlock
         for (int index = 0; index <= 15; index++)
         {
             PlayerName.Add($"");
-            var freeSpace = FreeSpace.FreeSpace;
-            LineFreeSpace.Add(freeSpace);
+            LineFreeSpace.Add(FreeSpace.FreeSpace);
 
             Kiken.Add(KikenFlag.Normal);
         }

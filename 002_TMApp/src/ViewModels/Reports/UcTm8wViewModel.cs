@@ -194,9 +194,7 @@ namespace TMApp.ViewModels.Reports
             HoleName = baseSetting.HoleName;
 
             // Remaining is nullable and cast without a check, so a null value throws here.
-            var rm = (int)baseSetting.Remaining!;
-
-            Remainings = rm;
+            Remainings = (int)baseSetting.Remaining!;
             // The remaining count is shown only when it is above 1.
             RemainingsVisibility = Remainings > 1;
 
@@ -205,8 +203,7 @@ namespace TMApp.ViewModels.Reports
             for (int i = 0; i <= 31; i++)
             {
                 PlayerName.Add("");
-                var f = FreeSpace.FreeSpace;
-                LineFreeSpace.Add(f);
+                LineFreeSpace.Add(FreeSpace.FreeSpace);
                 Kiken.Add(KikenFlag.Normal);
             }
 
