@@ -274,10 +274,10 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
             Kiken.Add(KikenFlag.Normal);
         }
 
-        // Affiliation slots come from the game format; with HomeNameMax = 4 the loop adds 5
+        // Affiliation slots come from the game format; with homeNameMax = 4 the loop adds 5
         // entries, where index 0 is an extra slot.
-        int HomeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
-        for (int i = 0; i < HomeNameMax + 1; i++)
+        int homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int i = 0; i < homeNameMax + 1; i++)
         {
             HomeName.Add("");
         }

@@ -270,9 +270,9 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
             Kiken.Add(KikenFlag.Normal);
         }
 
-        // Affiliation slot count is HomeNameMax + 1; for example 8 gives 9 entries.
-        int HomeNameMax = BaseSetting.GameFormatNum[BaseSetting.GameFormat];
-        for (int i = 0; i < HomeNameMax + 1; i++)
+        // Affiliation slot count is homeNameMax + 1; for example 8 gives 9 entries.
+        int homeNameMax = BaseSetting.GameFormatNum[BaseSetting.GameFormat];
+        for (int i = 0; i < homeNameMax + 1; i++)
         {
             HomeName.Add("");
         }

@@ -272,9 +272,9 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
             Kiken.Add(KikenFlag.Normal);
         }
 
-        // Affiliation slots equal HomeNameMax + 1; for example 2 gives 3.
-        int HomeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
-        for (int i = 0; i < HomeNameMax + 1; i++)
+        // Affiliation slots equal homeNameMax + 1; for example 2 gives 3.
+        int homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int i = 0; i < homeNameMax + 1; i++)
         {
             HomeName.Add("");
         }

@@ -194,8 +194,8 @@ public class UcTm32sViewModel : BindableBase, ITmExcelBlock
 
         // Affiliation slots are sized by the current game format, one more than its entry so that
         // index 0 can stay unused as in the designer data.
-        var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
-        for (int index = 0; index < num + 1; index++)
+        var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int index = 0; index < homeNameMax + 1; index++)
         {
             HomeName.Add($"");
         }

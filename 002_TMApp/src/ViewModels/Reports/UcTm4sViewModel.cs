@@ -189,8 +189,8 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         }
 
         // Affiliation slots depend on the game format, with one extra so index 0 is left blank.
-        var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
-        for (int index = 0; index < num + 1; index++)
+        var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int index = 0; index < homeNameMax + 1; index++)
         {
             HomeName.Add($"");
         }

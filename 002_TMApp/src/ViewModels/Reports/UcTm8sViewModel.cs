@@ -206,8 +206,8 @@ public class UcTm8sViewModel : BindableBase, ITmExcelBlock
 
         // The number of affiliation slots follows the game format, plus one so index 0 stays
         // blank.
-        var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
-        for (int index = 0; index < num + 1; index++)
+        var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+        for (int index = 0; index < homeNameMax + 1; index++)
         {
             HomeName.Add($"");
         }

@@ -209,8 +209,8 @@ namespace TMApp.ViewModels.Reports
 
             // The affiliation count follows the game format, plus one extra slot; for example, a
             // format value of 16 gives 17 entries.
-            var num = baseSetting.GameFormatNum[baseSetting.GameFormat];
-            for (int i = 0; i < num + 1; i++)
+            var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
+            for (int i = 0; i < homeNameMax + 1; i++)
             {
                 HomeName.Add("");
             }
