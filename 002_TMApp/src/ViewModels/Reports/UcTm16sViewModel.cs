@@ -40,7 +40,7 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
     /// 全権取得終了後保存用
     /// ・任意の1回戦までの取得でstatic化する
     /// </summary>
-    private ObservableCollection<IGameResult> GameResult;
+    private ObservableCollection<IGameResult> gameResults;
 
     /// <summary>
     /// 全BOXデータ
@@ -236,7 +236,7 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
             // every refresh, so later refreshes reuse this snapshot.
             boxDatas = boxDataMethod.SelectAllData2List();
             playerDatas = playerDataMethod.SelectAllData2List(false);
-            GameResult = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+            gameResults = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
                 null, null, null, null, null, null, null, null);
         }
         catch (SQLiteException e)
@@ -318,7 +318,7 @@ public class UcTm16sViewModel : BindableBase, ITmExcelBlock
             tmPrintMethod.SetOutputData(
                                     this.TmSelect,
                                     baseSetting,
-                                    GameResult,
+                                    gameResults,
                                     PlayerName,
                                     HomeName,
                                     Kiken,

@@ -44,7 +44,7 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
     /// 全権取得終了後保存用
     /// ・任意の1回戦までの取得でstatic化する
     /// </summary>
-    private ObservableCollection<IGameResult> GameResult;
+    private ObservableCollection<IGameResult> gameResults;
 
     /// <summary>
     /// 全BOXデータ
@@ -233,12 +233,12 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
         {
             boxDatas = BoxDataMethod.SelectAllData2List();
             playerDatas = PlayerDataMethod.SelectAllData2List(false);
-            GameResult = GameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+            gameResults = GameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
                 null, null, null, null, null, null, null, null);
         }
         catch (SQLiteException e)
         {
-            // On a database error only the log is written; boxDatas, playerDatas and GameResult
+            // On a database error only the log is written; boxDatas, playerDatas and gameResults
             // stay null for SetOutputData.
             Log.Error(e);
         }
@@ -313,7 +313,7 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
             TmPrintMethod.SetOutputData(
                                     this.TmSelect,
                                     BaseSetting,
-                                    GameResult,
+                                    gameResults,
                                     PlayerName,
                                     HomeName,
                                     Kiken,

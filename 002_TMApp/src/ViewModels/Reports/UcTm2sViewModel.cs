@@ -41,7 +41,7 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
     /// 全権取得終了後保存用
     /// ・任意の1回戦までの取得でstatic化する
     /// </summary>
-    private ObservableCollection<IGameResult> GameResult;
+    private ObservableCollection<IGameResult> gameResults;
 
     /// <summary>
     /// 全BOXデータ
@@ -238,7 +238,7 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
         {
             boxDatas = boxDataMethod.SelectAllData2List();
             playerDatas = playerDataMethod.SelectAllData2List(false);
-            GameResult = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+            gameResults = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
                 null, null, null, null, null, null, null, null);
         }
         catch (SQLiteException e)
@@ -312,7 +312,7 @@ public class UcTm2sViewModel : BindableBase, ITmExcelBlock
             tmPrintMethod.SetOutputData(
                                     this.TmSelect,
                                     baseSetting,
-                                    GameResult,
+                                    gameResults,
                                     PlayerName,
                                     HomeName,
                                     Kiken,

@@ -28,7 +28,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
     private readonly ILog log;
     private readonly IDialogService dialogService;
     private readonly IGameResultMethod gameResultMethod;
-    private ObservableCollection<IGameResult> GameResult;
+    private ObservableCollection<IGameResult> gameResults;
     private List<IBoxData> boxDatas;
     private List<IPlayerData> playerDatas;
     private readonly ITmPrintMethod tmPrintMethod;
@@ -158,7 +158,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         {
             boxDatas = boxDataMethod.SelectAllData2List();
             playerDatas = playerDataMethod.SelectAllData2List(false);
-            GameResult = gameResultMethod.GetGameResult(GetGameType.All
+            gameResults = gameResultMethod.GetGameResult(GetGameType.All
                 , boxDatas
                 , playerDatas, null, null, null, null, null, null, null, null);
         }
@@ -220,7 +220,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         {
             tmPrintMethod.SetOutputData(TmSelect
                 , baseSetting
-                , GameResult
+                , gameResults
                 , PlayerName
                 , HomeName
                 , Kiken

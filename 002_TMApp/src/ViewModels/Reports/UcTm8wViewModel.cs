@@ -38,7 +38,7 @@ namespace TMApp.ViewModels.Reports
         readonly Prism.Dialogs.IDialogService dialogService;
         readonly IGameResultMethod gameResultMethod;
 
-        ObservableCollection<IGameResult> GameResult;
+        ObservableCollection<IGameResult> gameResults;
         List<IBoxData> boxDatas;
         List<IPlayerData> playerDatas;
         readonly ITmPrintMethod tmPrintMethod;
@@ -166,14 +166,14 @@ namespace TMApp.ViewModels.Reports
         void GetGameResult()
         {
 
-            // On a SQLite error the failure is only logged, so GameResult and the lists stay null
+            // On a SQLite error the failure is only logged, so gameResults and the lists stay null
             // and reach SetOutputData unset.
             try
             {
                 boxDatas = boxDataMethod.SelectAllData2List();                
                 playerDatas = playerDataMethod.SelectAllData2List(false);
 
-                GameResult = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas);
+                gameResults = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas);
 
             }
             catch (System.Data.SQLite.SQLiteException dbex)
@@ -243,7 +243,7 @@ namespace TMApp.ViewModels.Reports
 
             try
             {
-                tmPrintMethod.SetOutputData(TmSelect, baseSetting, GameResult,
+                tmPrintMethod.SetOutputData(TmSelect, baseSetting, gameResults,
                     PlayerName, HomeName, Kiken, LineBoxResult, LineBoxNext, LineFreeSpace, LineGameResult, GameNoDisp, Point,
                     boxDatas, playerDatas
                 );
