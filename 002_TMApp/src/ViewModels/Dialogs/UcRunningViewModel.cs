@@ -40,7 +40,7 @@ namespace TMApp.ViewModels.Dialogs
         /// <param name="parameters"></param>
         public void OnDialogOpened(IDialogParameters parameters)
         {
-            log.Info($"UcRunning Opened.");
+            log.Info("UcRunning Opened.");
 
             if (parameters?.ContainsKey("Title") == true)
             {

@@ -58,19 +58,19 @@ public class UcTm32sViewModel : BindableBase, ITmExcelBlock
     {
         // Sample data shown only in the designer; the runtime constructor never uses it.
         Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
-        HoleName = $"テスト会場";
-        GameName = $"テスト大会";
+        HoleName = "テスト会場";
+        GameName = "テスト大会";
 
-        PlayerName.Add($"");
-        PlayerName.Add($"選手１　名１");
-        PlayerName.Add($"選手２　名２");
-        PlayerName.Add($"選手３　名３");
-        PlayerName.Add($"選手４　名４");
-        PlayerName.Add($"選手５　名５");
-        PlayerName.Add($"選手６　名６");
-        PlayerName.Add($"選手７　名７");
-        PlayerName.Add($"選手８　名８");
-        PlayerName.Add($"選手９　名９");
+        PlayerName.Add("");
+        PlayerName.Add("選手１　名１");
+        PlayerName.Add("選手２　名２");
+        PlayerName.Add("選手３　名３");
+        PlayerName.Add("選手４　名４");
+        PlayerName.Add("選手５　名５");
+        PlayerName.Add("選手６　名６");
+        PlayerName.Add("選手７　名７");
+        PlayerName.Add("選手８　名８");
+        PlayerName.Add("選手９　名９");
         for (int i = 10; i <= 63; i++)
         {
             PlayerName.Add($"選手{i} 名{i}");
@@ -186,7 +186,7 @@ public class UcTm32sViewModel : BindableBase, ITmExcelBlock
         // 名前
         for (int index = 0; index <= 63; index++)
         {
-            PlayerName.Add($"");
+            PlayerName.Add("");
             LineFreeSpace.Add(FreeSpace.FreeSpace);
 
             Kiken.Add(KikenFlag.Normal);
@@ -197,7 +197,7 @@ public class UcTm32sViewModel : BindableBase, ITmExcelBlock
         var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
         for (int index = 0; index < homeNameMax + 1; index++)
         {
-            HomeName.Add($"");
+            HomeName.Add("");
         }
 
         // 63 match lines, one per match of a 32-player knockout (32 minus 1, plus the spare index

@@ -59,16 +59,16 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         // Designer-only sample data; larger than the 4-player sheet needs so every binding shows
         // something.
         Kaisaibi = $"{DateTime.Now:d} ～ {DateTime.Now:d}";
-        HoleName = $"テスト会場";
-        GameName = $"テスト大会";
+        HoleName = "テスト会場";
+        GameName = "テスト大会";
 
-        PlayerName.Add($"");
-        PlayerName.Add($"選手１　名１");
-        PlayerName.Add($"選手２　名２");
-        PlayerName.Add($"選手３　名３");
-        PlayerName.Add($"選手４　名４");
-        PlayerName.Add($"選手５　名５");
-        PlayerName.Add($"選手６　名６");
+        PlayerName.Add("");
+        PlayerName.Add("選手１　名１");
+        PlayerName.Add("選手２　名２");
+        PlayerName.Add("選手３　名３");
+        PlayerName.Add("選手４　名４");
+        PlayerName.Add("選手５　名５");
+        PlayerName.Add("選手６　名６");
 
         HomeName.Add("");
         for (int i = 1; i <= 32; i++)
@@ -182,7 +182,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         // 名前
         for (int index = 0; index <= 7; index++)
         {
-            PlayerName.Add($"");
+            PlayerName.Add("");
             LineFreeSpace.Add(FreeSpace.FreeSpace);
 
             Kiken.Add(KikenFlag.Normal);
@@ -192,7 +192,7 @@ public class UcTm4sViewModel : BindableBase, ITmExcelBlock
         var homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
         for (int index = 0; index < homeNameMax + 1; index++)
         {
-            HomeName.Add($"");
+            HomeName.Add("");
         }
 
         // Seven match lines for the 4-player tree.
