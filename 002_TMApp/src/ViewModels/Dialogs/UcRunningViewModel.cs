@@ -49,10 +49,10 @@ namespace TMApp.ViewModels.Dialogs
             // Without an Action, nothing in this class closes the dialog.
             if (parameters?.ContainsKey("Action") == true)
             {
-                var Action = parameters.GetValue<Action>("Action");
+                var action = parameters.GetValue<Action>("Action");
                 // Not awaited, so OnDialogOpened returns and the dialog shows while the action
                 // runs.
-                RunAction(Action);
+                RunAction(action);
             }
         }
 
