@@ -69,13 +69,11 @@ namespace TMApp.ViewModels.Dialogs
                 // The dialog closes 500 ms after the action ends, even when the action finishes at
                 // once.
                 await Task.Delay(500).ConfigureAwait(true);
-                var result = new DialogResult(ButtonResult.OK);
-                RequestClose.Invoke(result);
+                RequestClose.Invoke(new DialogResult(ButtonResult.OK));
             }
             catch (Exception)
             {
-                var result = new DialogResult(ButtonResult.Abort);
-                RequestClose.Invoke(result);
+                RequestClose.Invoke(new DialogResult(ButtonResult.Abort));
             }
         }
 
