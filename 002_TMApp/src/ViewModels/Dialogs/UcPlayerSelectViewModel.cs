@@ -23,7 +23,7 @@ namespace TMApp.ViewModels.Dialogs
         private int selectMax;
         private int selectCounts;
         private ObservableCollection<IPlayerData> playerData = new ObservableCollection<IPlayerData>();
-        private IPlayerData selectPalyerData;
+        private IPlayerData selectPlayerData;
         private int selectidx;
         private bool isAllSelected;
         private bool isAllSelectVisible;
@@ -115,8 +115,8 @@ namespace TMApp.ViewModels.Dialogs
         /// </summary>
         public IPlayerData SelectPlayerData
         {
-            get { return selectPalyerData; }
-            set { SetProperty(ref selectPalyerData, value); }
+            get { return selectPlayerData; }
+            set { SetProperty(ref selectPlayerData, value); }
         }
 
         /// <summary>
@@ -250,15 +250,15 @@ namespace TMApp.ViewModels.Dialogs
         {
             // Only rows in the current list are counted, so after filtering, a player selected
             // earlier but now hidden is neither counted nor returned.
-            int selectmax = PlayerDatas.Count(x => x.PlayerSelect);
-            if (selectmax == 0)
+            int selectedCount = PlayerDatas.Count(x => x.PlayerSelect);
+            if (selectedCount == 0)
             {
                 DialogService.ShowMessage("選択されていません。", AppStatus.AppName, MsgIconType.Exclamation, MsgButtonType.OK);
                 return;
             }
             // SelectMax is set by Init for the mode. For example, in single mode it is 1, so
             // picking two players stops here.
-            if (selectmax > SelectMax)
+            if (selectedCount > SelectMax)
             {
                 DialogService.ShowMessage("選択可能人数を超えています。", AppStatus.AppName, MsgIconType.Exclamation, MsgButtonType.OK);
                 return;
@@ -267,18 +267,18 @@ namespace TMApp.ViewModels.Dialogs
             DialogResult dialogResult = new DialogResult(ButtonResult.OK);
             // Player numbers are added in list order. On OK the list is never empty, because of
             // the check above.
-            var playerno = new System.Collections.Generic.List<int>();
+            var playerNos = new System.Collections.Generic.List<int>();
             foreach (var pd in PlayerDatas)
             {
                 if (pd.PlayerSelect)
                 {
-                    playerno.Add(pd.PlayerNo);
+                    playerNos.Add(pd.PlayerNo);
                 }
             }
 
             // The caller reads this key as a List<int>, so the key name and the type must stay in
             // step with the result card dialog.
-            dialogResult.Parameters.Add("selectPlayers", playerno);
+            dialogResult.Parameters.Add("selectPlayers", playerNos);
 
             RequestClose.Invoke(dialogResult);
         }
@@ -291,9 +291,9 @@ namespace TMApp.ViewModels.Dialogs
         {
             // Every row in the current list is set to the checkbox state, not toggled. Hidden rows
             // keep their flags.
-            foreach (var items in PlayerDatas)
+            foreach (var item in PlayerDatas)
             {
-                items.PlayerSelect = IsAllSelected;
+                item.PlayerSelect = IsAllSelected;
             }
 
             // SelectCounts is recounted only by that method, so it has to run after the bulk
@@ -409,10 +409,10 @@ namespace TMApp.ViewModels.Dialogs
                     SelectMax = 1;
 
                     // 試合結果済みの選手を除く
-                    using var gameresult = GetGameResult();
+                    using var gameResultTask = GetGameResult();
                     // GetResult rethrows the database error itself, not wrapped, so the catch below sees it.
-                    gameresult.GetAwaiter().GetResult();
-                    foreach (var gr in gameresult.Result)
+                    gameResultTask.GetAwaiter().GetResult();
+                    foreach (var gr in gameResultTask.Result)
                     {
                         foreach (var dtl in gr.GameResultDtls)
                         {
@@ -439,22 +439,22 @@ namespace TMApp.ViewModels.Dialogs
                     }
 
                     // 条件エラー有データ除去
-                    foreach (var items in PlayerDatas.ToArray())
+                    foreach (var item in PlayerDatas.ToArray())
                     {
-                        if (items.HasErrors)
+                        if (item.HasErrors)
                         {
-                            PlayerDatas.Remove(items);
+                            PlayerDatas.Remove(item);
                         }
                     }
 
                     // 決勝リーグありの場合はPlayOff有を表示
                     if (BaseSetting.Playoff == PlayoffStatus.Yes)
                     {
-                        foreach (var items in PlayerDatas.ToArray())
+                        foreach (var item in PlayerDatas.ToArray())
                         {
-                            if (items.Playoff != PlayoffStatus.Yes)
+                            if (item.Playoff != PlayoffStatus.Yes)
                             {
-                                PlayerDatas.Remove(items);
+                                PlayerDatas.Remove(item);
                             }
                         }
                     }
