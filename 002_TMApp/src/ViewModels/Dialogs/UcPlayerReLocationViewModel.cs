@@ -168,12 +168,12 @@ namespace TMApp.ViewModels.Dialogs
             set { this.SetProperty(ref this.orgBoxData, value); }
         }
 
-        private IBoxData? newboxData;
+        private IBoxData? newBoxData;
 
         public IBoxData? NewBoxData
         {
-            get { return this.newboxData; }
-            set { this.SetProperty(ref this.newboxData, value); }
+            get { return this.newBoxData; }
+            set { this.SetProperty(ref this.newBoxData, value); }
         }
 
         /// <summary>
@@ -280,15 +280,15 @@ namespace TMApp.ViewModels.Dialogs
         {
             // First throws if no box has this Kumi and BoxNo. The box position itself is not
             // copied; only the player fields change.
-            var tmp = this.allBoxDatas.First(x => x.Kumi == orgBox.Kumi && x.BoxNo == orgBox.BoxNo);
+            var box = this.allBoxDatas.First(x => x.Kumi == orgBox.Kumi && x.BoxNo == orgBox.BoxNo);
 
-            tmp.PlayerNo = newBox.PlayerNo;
-            tmp.PlayerName = newBox.PlayerName;
-            tmp.HomeName = newBox.HomeName;
-            tmp.PlayerClass = newBox.PlayerClass;
-            tmp.FreeSpace = newBox.FreeSpace;
+            box.PlayerNo = newBox.PlayerNo;
+            box.PlayerName = newBox.PlayerName;
+            box.HomeName = newBox.HomeName;
+            box.PlayerClass = newBox.PlayerClass;
+            box.FreeSpace = newBox.FreeSpace;
 
-            this.BoxDataMethod.SaveValue(tmp);
+            this.BoxDataMethod.SaveValue(box);
         }
 
         /// <summary>
