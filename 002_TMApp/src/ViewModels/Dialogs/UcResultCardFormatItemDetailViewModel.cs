@@ -296,7 +296,7 @@ namespace TMApp.ViewModels.Dialogs
             Log4netExtentions.MethodStart(Log);
 
             // 選手選択ダイアログを表示
-            var p = new DialogParameters
+            var parameters = new DialogParameters
             {
                 { "Title", $"{AppStatus.AppName}" },
                 { "SelectMode", PlayerSelectType.One },
@@ -305,7 +305,7 @@ namespace TMApp.ViewModels.Dialogs
             // ShowDialog is modal, so the callback has run before the call returns. If the
             // callback never runs, ret stays null.
             IDialogResult? ret = null;
-            DialogService.ShowDialog("UcPlayerSelect", p, r => ret = r);
+            DialogService.ShowDialog("UcPlayerSelect", parameters, r => ret = r);
             Log.Info($"Result : {ret?.Result}");
             if (ret == null || ret.Result != ButtonResult.OK)
             {
@@ -318,10 +318,10 @@ namespace TMApp.ViewModels.Dialogs
 
             try
             {
-                var playerdata = PlayerDataMethod.GetPlayerData(selectList[0]);
+                var playerData = PlayerDataMethod.GetPlayerData(selectList[0]);
                 // The name is stored as surname and given name joined by a single space.
-                GameResult.RefereeName = playerdata.KanjiSei + " " + playerdata.KanjiMei;
-                GameResult.RefereeHomeName = playerdata.HomeName;
+                GameResult.RefereeName = playerData.KanjiSei + " " + playerData.KanjiMei;
+                GameResult.RefereeHomeName = playerData.HomeName;
             }
             catch (Exception)
             {
