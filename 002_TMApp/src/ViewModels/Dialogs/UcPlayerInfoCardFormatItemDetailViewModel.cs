@@ -131,7 +131,7 @@ namespace TMApp.ViewModels.Dialogs
             get { return this.playerData; }
             set
             {
-                if (this.SetProperty(ref this.playerData, value) == true)
+                if (this.SetProperty(ref this.playerData, value))
                 {
                     // The handler is removed before it is added so that assigning the same object
                     // again never subscribes it twice. The previous PlayerData is not unsubscribed
