@@ -358,14 +358,12 @@ namespace TMApp.ViewModels.Dialogs
         private DialogParameters DefaultReturnParameters()
         {
            
-            DialogParameters dialogReturn = new()
+            return new()
             {
                 { "SpeakOnFlag", SpeakOnFlag },
                 { "AutoSetReferee", AutoSetReferee },
                 { "SpeakPatternNamesIndex", SpeakPatternNamesIndex }
             };
-
-            return dialogReturn;
         }
     }
 }
