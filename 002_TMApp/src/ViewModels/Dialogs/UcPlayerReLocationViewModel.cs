@@ -379,8 +379,7 @@ namespace TMApp.ViewModels.Dialogs
         public void StartDrag(IDragInfo dragInfo)
         {
             // 既定のドラッグ開始処理
-            var dragStartHandler = new DefaultDragHandler();
-            dragStartHandler.StartDrag(dragInfo);
+            new DefaultDragHandler().StartDrag(dragInfo);
         }
 
 
