@@ -21,19 +21,19 @@ namespace TMApp.ViewModels.Reports;
 [RegionMemberLifetime(KeepAlive = false)]
 public class UcTm16wViewModel : BindableBase, ITmExcelBlock
 {
-    private readonly IBaseSetting BaseSetting;
+    private readonly IBaseSetting baseSetting;
 
-    private readonly IBoxDataMethod BoxDataMethod;
+    private readonly IBoxDataMethod boxDataMethod;
 
-    private readonly IPlayerDataMethod PlayerDataMethod;
+    private readonly IPlayerDataMethod playerDataMethod;
 
-    private readonly ILog Log;
+    private readonly ILog log;
 
-    private readonly IDialogService DialogService;
+    private readonly IDialogService dialogService;
 
-    private readonly IGameResultMethod GameResultMethod;
+    private readonly IGameResultMethod gameResultMethod;
 
-    private readonly ITmPrintMethod TmPrintMethod;
+    private readonly ITmPrintMethod tmPrintMethod;
     /// <summary>
     /// The selection handler attached last. Each visit builds a new sheet (KeepAlive = false),
     /// so the next on-screen sheet detaches the previous one's through this field.
@@ -180,13 +180,13 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
     {
         // Dependencies are stored first, because the data load, the slot setup and the fill that
         // follow all read them.
-        Log = log;
-        DialogService = dialogService;
-        BaseSetting = baseSetting;
-        GameResultMethod = gameResultMethod;
-        BoxDataMethod = boxDataMethod;
-        PlayerDataMethod = playerDataMethod;
-        TmPrintMethod = tmPrintMethod;
+        this.log = log;
+        this.dialogService = dialogService;
+        this.baseSetting = baseSetting;
+        this.gameResultMethod = gameResultMethod;
+        this.boxDataMethod = boxDataMethod;
+        this.playerDataMethod = playerDataMethod;
+        this.tmPrintMethod = tmPrintMethod;
         TmSelect = tmSelect;
 
         // 非同期で開始してawaitすると
@@ -231,16 +231,16 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
     {
         try
         {
-            boxDatas = BoxDataMethod.SelectAllData2List();
-            playerDatas = PlayerDataMethod.SelectAllData2List(false);
-            gameResults = GameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
+            boxDatas = boxDataMethod.SelectAllData2List();
+            playerDatas = playerDataMethod.SelectAllData2List(false);
+            gameResults = gameResultMethod.GetGameResult(GetGameType.All, boxDatas, playerDatas,
                 null, null, null, null, null, null, null, null);
         }
         catch (SQLiteException e)
         {
             // On a database error only the log is written; boxDatas, playerDatas and gameResults
             // stay null for SetOutputData.
-            Log.Error(e);
+            log.Error(e);
         }
     }
 
@@ -250,15 +250,15 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
     private void InitValue()
     {
 
-        GameName = BaseSetting.GameName;
+        GameName = baseSetting.GameName;
         // Equal dates display one date; otherwise the range is shown as "FromDay ～ ToDay".
         Kaisaibi =
-            BaseSetting.FromDay == BaseSetting.ToDay
-            ? BaseSetting.FromDay.ToString("d", CultureInfo.CurrentCulture)
-            : $"{BaseSetting.FromDay:d} ～ {BaseSetting.ToDay:d}";
-        HoleName = BaseSetting.HoleName;
+            baseSetting.FromDay == baseSetting.ToDay
+            ? baseSetting.FromDay.ToString("d", CultureInfo.CurrentCulture)
+            : $"{baseSetting.FromDay:d} ～ {baseSetting.ToDay:d}";
+        HoleName = baseSetting.HoleName;
         // The cast throws InvalidOperationException when Remaining is null.
-        Remainings = (int)BaseSetting.Remaining!;
+        Remainings = (int)baseSetting.Remaining!;
         // The remaining count is visible only when it exceeds 1.
         RemainingsVisibility = Remainings > 1;
 
@@ -271,7 +271,7 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
         }
 
         // Affiliation slot count is homeNameMax + 1; for example 8 gives 9 entries.
-        int homeNameMax = BaseSetting.GameFormatNum[BaseSetting.GameFormat];
+        int homeNameMax = baseSetting.GameFormatNum[baseSetting.GameFormat];
         for (int i = 0; i < homeNameMax + 1; i++)
         {
             HomeName.Add("");
@@ -310,9 +310,9 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
 #pragma warning disable IDE0305 // コレクションの初期化簡素化
             // Slots are filled by index, so each collection must already hold the counts that
             // InitValue created.
-            TmPrintMethod.SetOutputData(
+            tmPrintMethod.SetOutputData(
                                     this.TmSelect,
-                                    BaseSetting,
+                                    baseSetting,
                                     gameResults,
                                     PlayerName,
                                     HomeName,
@@ -328,8 +328,8 @@ public class UcTm16wViewModel : BindableBase, ITmExcelBlock
         }
         catch (ArgumentNullException ex)
         {
-            Log.Error(ex);
-            DialogService.ShowMessageErr(Resources.TmPrint_E001);
+            log.Error(ex);
+            dialogService.ShowMessageErr(Resources.TmPrint_E001);
         }
 #pragma warning restore IDE0305 // コレクションの初期化簡素化
     }
