@@ -24,7 +24,7 @@ namespace TMApp.ViewModels.Dialogs
         private int selectCounts;
         private ObservableCollection<IPlayerData> playerData = new ObservableCollection<IPlayerData>();
         private IPlayerData selectPlayerData;
-        private int selectidx;
+        private int selectIdx;
         private bool isAllSelected;
         private bool isAllSelectVisible;
         private bool fillterVisibility;
@@ -124,8 +124,8 @@ namespace TMApp.ViewModels.Dialogs
         /// </summary>
         public int SelectIdx
         {
-            get { return selectidx; }
-            set { SetProperty(ref selectidx, value); }
+            get { return selectIdx; }
+            set { SetProperty(ref selectIdx, value); }
         }
 
         /// <summary>
@@ -425,14 +425,14 @@ namespace TMApp.ViewModels.Dialogs
                 else if (SelectMode == PlayerSelectType.AutoSet)
                 {
                     // 次回出場選手選択は一回線上の試合数から判断
-                    var boxdata = BoxDataMethod.GetW1BoxData();
+                    var boxDatas = BoxDataMethod.GetW1BoxData();
                     // Open slots are the non-free-space entries with no player yet. For example, 8
                     // slots with 2 free spaces and 3 players already placed gives SelectMax = 3.
                     // With no open slots, SelectMax is 0 and every selection is rejected on OK.
-                    SelectMax = boxdata.Count(x => x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet);
+                    SelectMax = boxDatas.Count(x => x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet);
 
                     // 組合せに表示済の選手を除く
-                    foreach (var box in boxdata.Where(x => x.PlayerNo != Consts.PlayerNotSet))
+                    foreach (var box in boxDatas.Where(x => x.PlayerNo != Consts.PlayerNotSet))
                     {
                         // 対象選手が組合せ結果一覧にあったら対象から除く
                         PlayerDatas.Remove(PlayerDatas.FirstOrDefault(x => x.PlayerNo == box.PlayerNo));

@@ -287,8 +287,8 @@ namespace TMApp.ViewModels.Dialogs
         {
             // 次のゲームを参照して、予約結果（Running, PointEntered, Finished, FloorChange）でないこと
             if (GameResult == null) return false;
-            var boxdata = GameResult.GameResultDtls[0].BoxData;
-            return GameResultMethod.TorikeshiCheck(GameResult.Kumi, boxdata.NextWinGameNo, boxdata.NextLoseGameNo);
+            var boxData = GameResult.GameResultDtls[0].BoxData;
+            return GameResultMethod.TorikeshiCheck(GameResult.Kumi, boxData.NextWinGameNo, boxData.NextLoseGameNo);
         }
 
         private void ExecuteRefreeSelectCommand()
