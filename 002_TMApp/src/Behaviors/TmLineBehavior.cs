@@ -63,15 +63,15 @@ namespace TMApp.Behaviors {
         typeof(TmLineBehavior),
         new PropertyMetadata(KikenFlag.Normal));
 
-    public static KikenFlag GetKiken(DependencyObject val) {
-      return (KikenFlag)(val?.GetValue(KikenProperty));
+    public static KikenFlag GetKiken(DependencyObject obj) {
+      return (KikenFlag)(obj?.GetValue(KikenProperty));
     }
 
     /// <summary>
     /// As with the other setters, a null target is skipped without error.
     /// </summary>
-    public static void SetKiken(DependencyObject val, KikenFlag value) {
-      val?.SetValue(KikenProperty, value);
+    public static void SetKiken(DependencyObject obj, KikenFlag value) {
+      obj?.SetValue(KikenProperty, value);
     }
 
     /// <summary>

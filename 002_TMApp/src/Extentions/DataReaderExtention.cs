@@ -53,11 +53,11 @@ namespace TMApp.Extentions
                         }
                         else if (pType == typeof(int) || pType == typeof(int?))
                         {
-                            var pvlaue = reader[info.Name];
+                            var readValue = reader[info.Name];
                             // SQLite hands integer columns back boxed as long, which cannot be
                             // unboxed straight to int; narrowing with (int) silently wraps values
                             // outside the int range.
-                            if (pvlaue is long l)
+                            if (readValue is long l)
                             {
                                 info.SetValue(obj, (int)l);
                             }

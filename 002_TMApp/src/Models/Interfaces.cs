@@ -129,7 +129,7 @@ namespace TMApp.Models {
     /// Builds a range string starting from fromAddress, presumably ending at ToAddress.
     /// </summary>
     string GetRangeStr(string fromAddress);
-    void SetProperty(string propterty);
+    void SetProperty(string property);
   }
 
   public interface ITmPrintMethod {

@@ -576,9 +576,9 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         var homeNameGroup = GetSameHomePlayers(players);
         try
         {
-            foreach (var gourpKey in homeNameGroup.Keys)
+            foreach (var groupKey in homeNameGroup.Keys)
             {
-                foreach (var playerItem in homeNameGroup[gourpKey])
+                foreach (var playerItem in homeNameGroup[groupKey])
                 {
                     if (selectPlayers.Contains(playerItem.PlayerNo))
                     {

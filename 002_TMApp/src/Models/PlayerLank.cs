@@ -11,7 +11,7 @@ namespace TMApp.Models
     public class PlayerLank : ValidateableBase, IPlayerLank
     {
         private int id;
-        private string _calssName;
+        private string _className;
         /// <summary>
         /// Starts at 1 so a new row passes the "1 or more" rule before the user types anything.
         /// </summary>
@@ -20,8 +20,8 @@ namespace TMApp.Models
         public int ID { get => id; set => SetProperty(ref id, value); }
         [Required(ErrorMessage = "クラス名を入力してください。")]
         [CustomValidation(typeof(PlayerLank), "LankValidation")]
-        public string ClassName { get => _calssName; set {
-                this.SetProperty(ref _calssName, value);
+        public string ClassName { get => _className; set {
+                this.SetProperty(ref _className, value);
                 ValidateProperty(value);
             } }
         [Required(ErrorMessage = "ポイントを入力してください。")]

@@ -212,8 +212,8 @@ namespace TMApp.Models
             // Looks for the instruction that contains "SetArea"; for example {SetArea,B2:Z80}
             // gives "B2:Z80".
             var comment = sheet.Cell("A1").GetComment().Text;
-            var paramaters = GetCommentParam(comment);
-            foreach (var param in paramaters)
+            var parameters = GetCommentParam(comment);
+            foreach (var param in parameters)
             {
                 if (param.IndexOf("SetArea") > -1)
                 {

@@ -49,9 +49,9 @@ namespace TMApp.Models
         /// other indexed types take Type,Index, and SetArea, GameName, Kaisaibi, HoleName and Kumi
         /// ignore any arguments.
         /// </summary>
-        public void SetProperty(string propterty)
+        public void SetProperty(string property)
         {
-            string[] arrayProperty = propterty.Split(',');
+            string[] arrayProperty = property.Split(',');
             PropertyType = dicPropertyType[arrayProperty[0]];
             switch (PropertyType)
             {
