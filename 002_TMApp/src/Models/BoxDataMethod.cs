@@ -362,17 +362,17 @@ namespace TMApp.Models
             {
                 var datas = GetW1BoxDataSelect();
 
-                string name_1 = null;
-                string name_2 = null;
+                string kanjiMei = null;
+                string playerName = null;
                 int cnt = 0;
                 foreach (var p in datas)
                 {
                     cnt++;
-                    name_1 = p.KanjiMei;
-                    name_2 = p.KanjiSei;
+                    kanjiMei = p.KanjiMei;
+                    playerName = p.KanjiSei;
                     // The name is the family name, then a full-width space, then the given name.
                     // When there is no given name, no space is added.
-                    name_2 += name_1 != null ? "　" + name_1 : "";
+                    playerName += kanjiMei != null ? "　" + kanjiMei : "";
                     var boxData = container.Resolve<IBoxData>();
                     boxData.Kumi = p.Kumi;
                     boxData.BoxNo = p.BoxNo;
@@ -384,7 +384,7 @@ namespace TMApp.Models
                     boxData.NextLoseBoxNo = p.NextLoseBoxNo;
                     boxData.NextWinGameNo = p.NextWinGameNo;
                     boxData.NextLoseGameNo = p.NextLoseGameNo;
-                    boxData.PlayerName = name_2;
+                    boxData.PlayerName = playerName;
                     boxData.PlayerClass = p.ClassName;
                     boxData.HomeName = p.HomeName;
                     boxData.HomeNameKana = p.HomeNameKana;

@@ -254,8 +254,8 @@ public class GameResultMethod : MethodBase, IGameResultMethod
 
             // If no format matches, FindIndex returns -1 and the indexer then throws. That
             // exception is logged and rethrown.
-            var gameFormatItem = TournamentInfo.GameInfo.GameFormat.FindIndex(x => x.GameType == gameType);
-            var gameInfos = TournamentInfo.GameInfo.GameFormat[gameFormatItem];
+            var gameFormatIndex = TournamentInfo.GameInfo.GameFormat.FindIndex(x => x.GameType == gameType);
+            var gameInfos = TournamentInfo.GameInfo.GameFormat[gameFormatIndex];
 
             int GameNoDispSerNo = 0;
 

@@ -135,7 +135,7 @@ namespace TMApp.Models
 
                 InitValue();
                 SequenceClear();
-                string exc = "insert into " + tableName + @"
+                string sql = "insert into " + tableName + @"
                          (ClassName, Point)
                          values(
                          @ClassName, @Point
@@ -143,14 +143,14 @@ namespace TMApp.Models
                 ";
                 // The cast requires every item to be the concrete PlayerLank type, or an
                 // InvalidCastException is thrown after the table has already been emptied.
-                foreach (var player in playerLanks.Cast<PlayerLank>())
+                foreach (var playerLank in playerLanks.Cast<PlayerLank>())
                 {
                     SQLiteParameter[] p = new[]{
 
-                        new SQLiteParameter("@ClassName", player.ClassName),
-                        new SQLiteParameter("@Point", player.Point),
+                        new SQLiteParameter("@ClassName", playerLank.ClassName),
+                        new SQLiteParameter("@Point", playerLank.Point),
                     };
-                    ExecQuery(exc, p);
+                    ExecQuery(sql, p);
                 }
 
                 log.Debug("End");

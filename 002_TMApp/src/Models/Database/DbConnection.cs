@@ -66,10 +66,10 @@ namespace TMApp.Models.Database
 			using SQLiteCommand cmd = conn.CreateCommand();
 			cmd.CommandText = "SELECT quote($password);";
 			_ = cmd.Parameters.AddWithValue("$password", passwd);
-			var hashedPasswd = (string)cmd.ExecuteScalar();
+			var quotedPasswd = (string)cmd.ExecuteScalar();
 			// The key must be applied straight after opening, before any other statement touches
 			// the database.
-			cmd.CommandText = "PRAGMA key = " + hashedPasswd;
+			cmd.CommandText = "PRAGMA key = " + quotedPasswd;
 			cmd.Parameters.Clear();
 			_ = cmd.ExecuteNonQuery();
 			return conn;
@@ -84,8 +84,8 @@ namespace TMApp.Models.Database
 			using SQLiteCommand cmd = conn.CreateCommand();
 			cmd.CommandText = "SELECT quote($password);";
 			_ = cmd.Parameters.AddWithValue("$password", passwd);
-			var hashedPasswd = (string)cmd.ExecuteScalar();
-			cmd.CommandText = $"PRAGMA rekey = {hashedPasswd}";
+			var quotedPasswd = (string)cmd.ExecuteScalar();
+			cmd.CommandText = $"PRAGMA rekey = {quotedPasswd}";
 			cmd.Parameters.Clear();
 			_ = cmd.ExecuteNonQuery();
 			conn.Close();
