@@ -359,7 +359,7 @@ namespace TMApp.Models
         //属性が不戦枠ではない、棄権でもない、選手番号が0でもない
         //この３つが１つでも満たしていない場合はボタンを有効にしない
         private bool BtnEnabled() =>
-            GameResultDtls.Any(p => p.BoxData.FreeSpace == FreeSpace.NotFreeSpace && p.BoxData.KikenFlag == default(KikenFlag) && p.PlayerData.PlayerNo == 0) == false;
+            GameResultDtls.Any(p => p.BoxData.FreeSpace == FreeSpace.NotFreeSpace && p.BoxData.KikenFlag == default(KikenFlag) && p.PlayerData.PlayerNo == Consts.PlayerNotSet) == false;
 
         private DelegateCommand gameEndBtnCommand;
         public DelegateCommand GameEndBtnCommand =>

@@ -338,8 +338,8 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                             @StandbyCall
                          )
                         ";
-        // New games start at status 0, which the Yotei query counts as scheduled.
-        var status = 0;
+        // New games start at NotStart, which the Yotei query counts as scheduled.
+        var status = (int)GameStatus.NotStart;
         // A new game is not standby-called; a variable, since a literal 0 would bind the DbType overload.
         var standbyCall = 0;
         var sqlParams = new System.Data.SQLite.SQLiteParameter[]

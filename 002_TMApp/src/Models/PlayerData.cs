@@ -366,7 +366,7 @@ namespace TMApp.Models
                 // use, so with any other UseClass setting 0 is valid.
                 if (data.UseClass == UseClassStatus.Use)
                 {
-                    if (value == 0)
+                    if (value == Consts.PlayerLankNotSet)
                     {
                         return new ValidationResult("クラスを選択してください。");
                     }

@@ -658,8 +658,8 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                                         {
                                             // Zero means nobody sits in that box, so there is no
                                             // one to swap with.
-                                            var w1BoxPlayerNo = noneBoxDatas.FirstOrDefault(x => x.Kumi == block && x.BoxNo == w1BoxNo)?.PlayerNo ?? 0;
-                                            if (w1BoxPlayerNo == 0)
+                                            var w1BoxPlayerNo = noneBoxDatas.FirstOrDefault(x => x.Kumi == block && x.BoxNo == w1BoxNo)?.PlayerNo ?? Consts.PlayerNotSet;
+                                            if (w1BoxPlayerNo == Consts.PlayerNotSet)
                                             {
                                                 continue;
                                             }
@@ -1019,8 +1019,8 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         var sql = new StringBuilder(128);
         sql.AppendLine($"select count(*) as cnt from {tableName}");
         sql.AppendLine("where 1 = 1");
-        // Counts players with WinFlag 2, written as a literal rather than through the enum.
-        sql.AppendLine("  and WinFlag = 2");
+        // Counts players whose WinFlag is Win (still in play).
+        sql.AppendLine($"  and WinFlag = {(int)WinFlagType.Win}");
         return SelectCount(sql.ToString());
     }
 }

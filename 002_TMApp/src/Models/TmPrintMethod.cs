@@ -107,7 +107,7 @@ namespace TMApp.Models
 					// shows who advanced; 0 means there is no next box.
 					foreach (int boxNo in nextBox)
 					{
-						if (boxNo != 0)
+						if (boxNo != Consts.NextBoxNothing)
 						{
 							// A next box with no matching row in this kumi gives null here, and
 							// the line below then throws.
