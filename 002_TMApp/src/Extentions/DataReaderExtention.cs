@@ -84,39 +84,39 @@ namespace TMApp.Extentions
                             // Enum.ToObject accepts the stored integer even when it matches no
                             // defined member, so unknown codes pass through as unnamed enum
                             // values.
-                            info.SetValue(obj, (GameType)Enum.ToObject(typeof(GameType), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(GameType), reader[info.Name]));
                         }
                         else if (pType == typeof(GameMatchOrderPriority))
                         {
-                            info.SetValue(obj, (GameMatchOrderPriority)Enum.ToObject(typeof(GameMatchOrderPriority), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(GameMatchOrderPriority), reader[info.Name]));
                         }
                         else if (pType == typeof(UseClassStatus))
                         {
-                            info.SetValue(obj, (UseClassStatus)Enum.ToObject(typeof(UseClassStatus), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(UseClassStatus), reader[info.Name]));
                         }
                         else if (pType == typeof(FreeSpace))
                         {
-                            info.SetValue(obj, (FreeSpace)Enum.ToObject(typeof(FreeSpace), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(FreeSpace), reader[info.Name]));
                         }
                         else if (pType == typeof(KikenFlag))
                         {
-                            info.SetValue(obj, (KikenFlag)Enum.ToObject(typeof(KikenFlag), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(KikenFlag), reader[info.Name]));
                         }
                         else if (pType == typeof(Result))
                         {
-                            info.SetValue(obj, (Result)Enum.ToObject(typeof(Result), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(Result), reader[info.Name]));
                         }
                         else if (pType == typeof(GameStatus))
                         {
-                            info.SetValue(obj, (GameStatus)Enum.ToObject(typeof(GameStatus), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(GameStatus), reader[info.Name]));
                         }
                         else if (pType == typeof(WinFlagType))
                         {
-                            info.SetValue(obj, (WinFlagType)Enum.ToObject(typeof(WinFlagType), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(WinFlagType), reader[info.Name]));
                         }
                         else if (pType == typeof(PlayoffStatus))
                         {
-                            info.SetValue(obj, (PlayoffStatus)Enum.ToObject(typeof(PlayoffStatus), reader[info.Name]));
+                            info.SetValue(obj, Enum.ToObject(typeof(PlayoffStatus), reader[info.Name]));
                         }
                         else if(pType == typeof(bool))
                         {

@@ -148,7 +148,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
             wkPlayerData = reader.DataReaderConverter(wkPlayerData);
 
             // With playoffSelect, players whose Playoff value is No are left out.
-            if (playoffSelect && (PlayoffStatus)Enum.ToObject(typeof(PlayoffStatus), wkPlayerData.Playoff) == PlayoffStatus.No)
+            if (playoffSelect && wkPlayerData.Playoff == PlayoffStatus.No)
             {
                 continue;
             }
