@@ -97,7 +97,7 @@ namespace TMApp.Models
         public static void CursorsWait(bool flg)
         {
             // Invoke runs on the UI thread, so this can be called from a background thread.
-            Application.Current.Dispatcher.Invoke(() => { Mouse.OverrideCursor = flg == true ? Cursors.Wait : null; });
+            Application.Current.Dispatcher.Invoke(() => { Mouse.OverrideCursor = flg ? Cursors.Wait : null; });
         }
         /// <summary>
         /// sleepTimeで指定された時間遅延させる

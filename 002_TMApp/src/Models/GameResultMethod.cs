@@ -637,7 +637,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                 if (inputPoint[0] == inputPoint[1])
                 {
                     // 不戦勝あり、キャンセルありの場合は除く
-                    if (!gameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken == true))
+                    if (!gameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken))
                     {
                         msgList.Add("得点が同じです。");
                         // Errors are set on the monitoring properties because those are the ones
@@ -651,7 +651,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                 }
             }
             // During a refresh the check stops here, so it never overwrites the opponent's score.
-            if (lostFocus != true)
+            if (!lostFocus)
             {
                 return;
             }
@@ -688,7 +688,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
         else
         {
             // 不戦勝あり、キャンセルありの場合は除く
-            if (!gameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken == true))
+            if (!gameResult.GameResultDtls.Any(x => x.BoxData.FreeSpaceOrKiken))
             {
                 // Both players sitting on their class points means both have won, which cannot
                 // happen.
@@ -703,7 +703,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                     return;
                 }
             }
-            if (lostFocus != true)
+            if (!lostFocus)
             {
                 return;
             }

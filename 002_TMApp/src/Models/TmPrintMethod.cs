@@ -76,7 +76,7 @@ namespace TMApp.Models
 								false => resultDtl.PlayerData?.HomeName ?? string.Empty,
 							};
 						}
-						if (tmSelect.InitDisp == true)
+						if (tmSelect.InitDisp)
 						{
 							LineBoxResult[resultDtl.BoxData.BoxNo] = Result.NotStart;
 							LineBoxNext[resultDtl.BoxData.BoxNo] = Result.NotStart;
@@ -120,7 +120,7 @@ namespace TMApp.Models
 						}
 					}
 					//LineGameResult設定
-					if (tmSelect.InitDisp == true)
+					if (tmSelect.InitDisp)
 					{
 						LineGameResult[gameResult.GameNo] = Result.NotStart;
 					}

@@ -39,7 +39,7 @@ namespace TMApp.Models.Database
 		public void Open()
 		{
 			// DBを開いていたら何もしない
-			if (dbOpened == true)
+			if (dbOpened)
 				return;
 			try
 			{
