@@ -190,10 +190,9 @@ public class GameResultMethod : MethodBase, IGameResultMethod
                 var record = datas.DataReaderConverter<IGameResult>(container);
                 for (int i = 0; i < 2; i++)
                 {
-                    var boxData = container.Resolve<IBoxData>();
                     // First throws if no box matches the group and box number. Every game's boxes
                     // must exist in boxDatas.
-                    boxData = boxDatas.First(b => b.Kumi == record.Kumi && b.BoxNo == ((i == 0) ? record.Box1 : record.Box2));
+                    var boxData = boxDatas.First(b => b.Kumi == record.Kumi && b.BoxNo == ((i == 0) ? record.Box1 : record.Box2));
                     // An empty box gets a fresh player with no rank, so later reads of PlayerLank
                     // on that side are null.
                     if (boxData.PlayerNo == Consts.PlayerNotSet)
@@ -596,8 +595,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
         }
         catch (Exception)
         {
-            var message = "異常が発生したため、処理できません。";
-            Log.Error(message);
+            Log.Error("異常が発生したため、処理できません。");
             throw;
 
         }
@@ -832,8 +830,7 @@ public class GameResultMethod : MethodBase, IGameResultMethod
             {
                 new("@Status", GameStatus.GameEnd)
             };
-            var executeCount = SelectCount(sbWhere.ToString(), sqlParam);
-            return executeCount;
+            return SelectCount(sbWhere.ToString(), sqlParam);
         }
         catch (Exception ex)
         {

@@ -908,8 +908,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         var selectBox = boxList.First(x => x.Kumi == block && x.BoxNo == selectBoxNo);
         // The opponent is the other box in the same group that advances into the same next box.
         var oppPlayerNo = boxList.First(x => x.Kumi == block && x.NextWinBoxNo == selectBox.NextWinBoxNo && x.BoxNo != selectBox.BoxNo).PlayerNo;
-        var oppHomeName = playerList.FirstOrDefault(x => x.PlayerNo == oppPlayerNo)?.HomeName;
-        return oppHomeName;
+        return playerList.FirstOrDefault(x => x.PlayerNo == oppPlayerNo)?.HomeName;
     }
 
     /// <summary>

@@ -32,10 +32,8 @@ namespace TMApp.Models
 			List<IBoxData> boxDatas,
 			List<IPlayerData> playerDatas)
 		{
-			// Kumi is read from the selection up front; the loop below uses tmSelect.Kumi
-			// directly, so tmSelect must not be null when GameResult has items.
-			int? kumi = tmSelect == null ? null : tmSelect.Kumi;
-			_ = kumi.ToString();
+			// The loop below uses tmSelect.Kumi directly, so tmSelect must not be null when
+			// GameResult has items.
 			// Highest box number that shows a club name, looked up by the current game format; 0
 			// when no settings are given, which leaves every club name untouched.
 			int boxMax = baseSetting == null ? 0 : baseSetting.GameFormatNum[baseSetting.GameFormat];

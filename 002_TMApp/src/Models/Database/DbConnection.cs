@@ -273,8 +273,7 @@ namespace TMApp.Models.Database
 				var att = File.GetAttributes(Path.GetDirectoryName(path));
 				if ((att & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
 				{
-					string msg = TMApp.Properties.Resources.DirectoryReadOnly;
-					return (false, msg);
+					return (false, TMApp.Properties.Resources.DirectoryReadOnly);
 				}
 				// Closes any open database before the new file replaces the connection target.
 				Close();
@@ -286,17 +285,15 @@ namespace TMApp.Models.Database
 				// it.
 				ExecQuery(createTable);
 #pragma warning disable S3265
-				string msg1 = TMApp.Properties.Resources.DataFileCreateInfo;
+				return (true, TMApp.Properties.Resources.DataFileCreateInfo);
 #pragma warning restore S3265
-				return (true, msg1);
 			}
 			catch (SQLiteException e)
 			{
 				log.Error(e);
 #pragma warning disable S3265
-				string msg1 = TMApp.Properties.Resources.DataFileCreateErr;
+				return (false, TMApp.Properties.Resources.DataFileCreateErr);
 #pragma warning restore S3265
-				return (false, msg1);
 			}
 			finally
 			{
@@ -314,14 +311,12 @@ namespace TMApp.Models.Database
 			{
 				// Opens the database if needed and leaves it open afterwards.
 				ExecQuery(alterTable);
-				string msg1 = TMApp.Properties.Resources.DataFileAlterInfo;
-				return (true, msg1);
+				return (true, TMApp.Properties.Resources.DataFileAlterInfo);
 			}
 			catch (SQLiteException e)
 			{
 				log.Error(e);
-				string msg1 = TMApp.Properties.Resources.DataFileAlterErr;
-				return (false, msg1);
+				return (false, TMApp.Properties.Resources.DataFileAlterErr);
 			}
 		}
 		#endregion
