@@ -139,24 +139,24 @@ namespace TMApp.Models
                 // The keys are the first letter of Games ("W" or "L"). Once a match with fewer
                 // winners than Remaining is reached, later matches of that side are skipped for
                 // the group. Any other first letter throws KeyNotFoundException.
-                Dictionary<string, bool> settingsRemainging = new() { { "W", false }, { "L", false } };
+                Dictionary<string, bool> settingsRemaining = new() { { "W", false }, { "L", false } };
                 // Groups (Kumi) are numbered from 1, and each group gets its own full set of
                 // boxes.
                 for (int groupCnt = 1; groupCnt <= groups; groupCnt++)
                 {
                     boxNo = 0;
-                    settingsRemainging["W"] = false;
-                    settingsRemainging["L"] = false;
+                    settingsRemaining["W"] = false;
+                    settingsRemaining["L"] = false;
                     foreach (var g in gameInfoGameFormat.GameMatch)
                     {
                         // W1,W＊,L1,L＊でRemainingを見る
-                        if (!settingsRemainging[g.Games.Substring(0, 1)])
+                        if (!settingsRemaining[g.Games.Substring(0, 1)])
                         {
                             if (g.Winners < remaining)
                             {
                                 // The match that first drops below Remaining is still inserted.
                                 // Only the matches after it on that side are skipped.
-                                settingsRemainging[g.Games.Substring(0, 1)] = true;
+                                settingsRemaining[g.Games.Substring(0, 1)] = true;
                             }
 
                             foreach (var gn in g.GameNumber)

@@ -323,11 +323,11 @@ namespace TMApp.Models
         /// withdrawal flag changes.
         /// </summary>
         public DelegateCommand PrintBtnCommand =>
-            printBtnCommand ?? (printBtnCommand = new DelegateCommand(ExcecutePrintBtnCommand, CanPrintBtnCommand)
+            printBtnCommand ?? (printBtnCommand = new DelegateCommand(ExecutePrintBtnCommand, CanPrintBtnCommand)
                 .ObservesProperty(() => Dtl1.BoxData.KikenFlag)
                 .ObservesProperty(() => Dtl2.BoxData.KikenFlag)
                 );
-        private void ExcecutePrintBtnCommand()
+        private void ExecutePrintBtnCommand()
         {
             PrintAction();
         }
