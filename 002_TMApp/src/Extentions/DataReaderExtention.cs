@@ -4,11 +4,9 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using System.Security.Policy;
 using TMApp.Models;
 using Unity;
 using Unity.Resolution;
-using static System.Collections.Specialized.BitVector32;
 
 namespace TMApp.Extentions
 {
