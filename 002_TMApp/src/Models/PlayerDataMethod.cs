@@ -616,13 +616,13 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                             // 2 for a box whose opponents in that round are not club mates, so a
                             // meeting is pushed as late as possible. Groups with the fewest club
                             // mates are tried first.
-                            for (var matche = gameCnt; matche > 1; matche--)
+                            for (var gameMatch = gameCnt; gameMatch > 1; gameMatch--)
                             {
                                 foreach (var block in boxWork.Select(v => v.Value))
                                 {
                                     if (noneBoxDatas.UnPlaced(block).Count != 0)
                                     {
-                                        var selectBox = GetPlaceableBoxNo(gameInfoGameFormat, block, boxTree, boxDatas, playerDatas, playerItem, matche);
+                                        var selectBox = GetPlaceableBoxNo(gameInfoGameFormat, block, boxTree, boxDatas, playerDatas, playerItem, gameMatch);
                                         if (selectBox.Count > 0)
                                         {
                                             if (selectBox.Intersect(noneBoxDatas.UnPlaced(block).Select(x => x.BoxNo).ToList()).Any())
@@ -649,11 +649,11 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                                 // with no club-mate opponent at that round.
                                 var kumi = wkKumiList.Shuffle()[0];
                                 var box = noneBoxDatas.UnPlaced(kumi).ToList().Shuffle()[0];
-                                for (var matche = gameCnt; matche > 1; matche--)
+                                for (var gameMatch = gameCnt; gameMatch > 1; gameMatch--)
                                 {
                                     foreach (var block in boxWork.Select(v => v.Value))
                                     {
-                                        var selectBox = GetPlaceableBoxNo(gameInfoGameFormat, block, boxTree, boxDatas, playerDatas, playerItem, matche);
+                                        var selectBox = GetPlaceableBoxNo(gameInfoGameFormat, block, boxTree, boxDatas, playerDatas, playerItem, gameMatch);
                                         foreach (var w1BoxNo in selectBox)
                                         {
                                             // Zero means nobody sits in that box, so there is no
@@ -665,7 +665,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
                                             }
 
                                             var player = players.First(x => x.PlayerNo == w1BoxPlayerNo);
-                                            var wkSelectBox = GetPlaceableBoxNo(gameInfoGameFormat, kumi, boxTree, boxDatas, playerDatas, player, matche);
+                                            var wkSelectBox = GetPlaceableBoxNo(gameInfoGameFormat, kumi, boxTree, boxDatas, playerDatas, player, gameMatch);
                                             if (wkSelectBox.Contains(box.BoxNo))
                                             {
                                                 var nextBox = noneBoxDatas.First(x => x.Kumi == block && x.BoxNo == w1BoxNo);
@@ -745,7 +745,7 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         // Takes every box taking part in the given round, in random order; for each, all
         // first-round boxes below it must have a non-club opponent to be accepted, and all of
         // those boxes are then returned together.
-        foreach (var w1Box in GetMatcheBoxNoList(gameInfoGameFormat, gameMatch).Shuffle())
+        foreach (var w1Box in GetMatchBoxNoList(gameInfoGameFormat, gameMatch).Shuffle())
         {
             var safe = true;
             var targetBoxList = GetW1BoxNoList(boxTree, w1Box);
@@ -864,12 +864,12 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
     /// match戦の位置情報リストを取得
     /// </summary>
     /// <param name="gameInfoGameFormat">試合形式</param>
-    /// <param name="matche">match戦</param>
+    /// <param name="gameMatch">match戦</param>
     /// <returns>位置情報リスト</returns>
-    private static List<int> GetMatcheBoxNoList(GameInfoGameFormat gameInfoGameFormat, int matche)
+    private static List<int> GetMatchBoxNoList(GameInfoGameFormat gameInfoGameFormat, int gameMatch)
     {
         // The round must exist as "W" plus its number, otherwise First throws.
-        var selectmatch = gameInfoGameFormat.GameMatch.First(x => x.Games == $"W{matche}");
+        var selectmatch = gameInfoGameFormat.GameMatch.First(x => x.Games == $"W{gameMatch}");
 
         var boxList = new List<int>();
         foreach (var g in selectmatch.GameNumber)
