@@ -1018,8 +1018,8 @@ public class PlayerDataMethod : MethodBase, IPlayerDataMethod
         var sql = new StringBuilder(128);
         sql.AppendLine($"select count(*) as cnt from {tableName}");
         sql.AppendLine("where 1 = 1");
-        // Counts players whose WinFlag is Win (still in play).
-        sql.AppendLine($"  and WinFlag = {(int)WinFlagType.Win}");
+        // Counts players whose WinFlag is 2 (WinFlagType.Win, still in play).
+        sql.AppendLine("  and WinFlag = 2");
         return SelectCount(sql.ToString());
     }
 }
