@@ -438,7 +438,7 @@ namespace TMApp.ViewModels
         // A new channel to the local voice service on port 55001 is created on every announcement
         // and shut down in finally. Only RpcException is caught, so other failures surface
         // through the unawaited task.
-        channel = new Channel("127.0.0.1", 55001, ChannelCredentials.Insecure);
+        channel = new Channel("127.0.0.1", SpeakCtrlRpc.Models.Consts.ServicePortNo, ChannelCredentials.Insecure);
         var client = new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
         // サーバー呼出し
         var rtn = await client.AddSpeakAsync(item);

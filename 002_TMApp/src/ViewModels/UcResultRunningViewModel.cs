@@ -526,7 +526,7 @@ public class UcResultRunningViewModel : BindableBase
         {
             // A new channel to localhost port 55001 is opened on every call and shut down in
             // finally, and AddSpeak blocks this thread until it replies. Only RpcException is caught.
-            channel = new Channel("localhost", 55001, ChannelCredentials.Insecure);
+            channel = new Channel("localhost", SpeakCtrlRpc.Models.Consts.ServicePortNo, ChannelCredentials.Insecure);
             var client = new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(channel);
 
             var resp = client.AddSpeak(item);

@@ -453,7 +453,7 @@ namespace TMApp.ViewModels
                 // Each announcement opens a new plaintext channel to the speech service on the
                 // local machine at port 55001, awaits AddSpeak and shuts the channel down in finally.
                 var response = await new SpeakCtrlRpcService.SpeakCtrlRpc.SpeakCtrlRpcClient(
-                    channel = new Grpc.Core.Channel("127.0.0.1", 55001,
+                    channel = new Grpc.Core.Channel("127.0.0.1", SpeakCtrlRpc.Models.Consts.ServicePortNo,
                     Grpc.Core.ChannelCredentials.Insecure))
                     .AddSpeakAsync(item);
 
