@@ -183,7 +183,7 @@ namespace TMApp.ViewModels
                         null);
                     /*  試合予定数  */
                     YoteiGameCount = GameResult.Count;
-                }).ConfigureAwait(true); ;
+                }).ConfigureAwait(true);
             }
             catch (SQLiteException e)
             {
@@ -229,7 +229,7 @@ namespace TMApp.ViewModels
             get => speakOnFlag;
             set
             {
-                SetProperty(ref speakOnFlag, value); ;
+                SetProperty(ref speakOnFlag, value);
                 AppSettings.SpeakInfo.SpeakOnFlag = value;
                 Consts.SaveAppSettings(Log, AppSettings);
             }
