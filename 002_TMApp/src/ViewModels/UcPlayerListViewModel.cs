@@ -313,7 +313,7 @@ namespace TMApp.ViewModels
         {
             // The action is published only when the tournament has not started and there is at
             // least one player; null hides or disables it.
-            AppStatus.PlayerAllDeleteAction.ActionProc = IsReadOnly ? null : PlayerDatas.Count > 0 ? ExecutePlayerAllDeleteCommand : (Action)null;
+            AppStatus.PlayerAllDeleteAction.ActionProc = IsReadOnly ? null : PlayerDatas.Count > 0 ? ExecutePlayerAllDeleteCommand : null;
         }
         #endregion
         #region Player Clear
@@ -363,7 +363,7 @@ namespace TMApp.ViewModels
         private void CanExecuteKumiClearCommand()
         {
             // Available only before the start and only while at least one slot holds a player.
-            AppStatus.PlayerPositionAllClearAction.ActionProc = IsReadOnly ? null : BoxDatas.Any(x => x.PlayerNo != Consts.PlayerNotSet) ? ExecuteKumiClearCommand : (Action)null;
+            AppStatus.PlayerPositionAllClearAction.ActionProc = IsReadOnly ? null : BoxDatas.Any(x => x.PlayerNo != Consts.PlayerNotSet) ? ExecuteKumiClearCommand : null;
         }
         private void BoxDataClear()
         {
