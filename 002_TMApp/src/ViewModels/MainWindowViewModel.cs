@@ -1291,7 +1291,6 @@ namespace TMApp.ViewModels
             {
                 AppSettings.UsedFiles.FilePath.Remove(exists);
             }
-            string savePath = filePath;
 
             // リストの数が最大数に達していたら末尾を削除してから追加
             if (AppSettings.UsedFiles.FilePath.Count >= Consts.UsedFilesMax)
@@ -1299,7 +1298,7 @@ namespace TMApp.ViewModels
                 AppSettings.UsedFiles.FilePath.RemoveAt(AppSettings.UsedFiles.FilePath.Count - 1);
             }
             // The newest file always goes to index 0.
-            AppSettings.UsedFiles.FilePath.Insert(0, savePath);
+            AppSettings.UsedFiles.FilePath.Insert(0, filePath);
             FilePathList = new ObservableCollection<string>(AppSettings.UsedFiles.FilePath);
         }
 

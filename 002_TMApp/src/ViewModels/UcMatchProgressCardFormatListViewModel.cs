@@ -562,8 +562,7 @@ namespace TMApp.ViewModels
             try
             {
               cnt++;
-              var result = await GetGameResultYotei().ConfigureAwait(true);
-              GameResultYotei = result;
+              GameResultYotei = await GetGameResultYotei().ConfigureAwait(true);
               break;
             }
             catch (Exception)
@@ -878,8 +877,7 @@ namespace TMApp.ViewModels
       GameResultYotei = await GetGameResultYotei();
 
       // 音声読み上げメッセージを取得
-      var pn = SpeakCtrlSettingsMethod.GetPatternNames(Consts.LocalAppDirPath());
-      SpeakPatternNames = new ObservableCollection<string>(pn);
+      SpeakPatternNames = new ObservableCollection<string>(SpeakCtrlSettingsMethod.GetPatternNames(Consts.LocalAppDirPath()));
       // パターン名
       SpeakPatternNamesIndex = AppSettings.SpeakInfo.PatternNamesIndex;
 

@@ -430,9 +430,7 @@ namespace TMApp.ViewModels
             {
                 // The placement runs behind a progress dialog; false reports a failure message
                 // instead of completion.
-                bool boxAutoRet = DialogService.ShowDialogRunning(BoxAutoSet);
-
-                if (boxAutoRet)
+                if (DialogService.ShowDialogRunning(BoxAutoSet))
                 {
                     DialogService.ShowMessageInfo(Resources.BoxAutoSetComplete);
                 }

@@ -106,8 +106,7 @@ public class UcTmMainViewModel : BindableBase {
             kumiLists.Add(new KumiList() { Kumi = i.ToString(CultureInfo.CurrentCulture), KumiName = $"{i} 組" });
         }
         //トーナメント表のフレームソース選択
-        string src = "/Views/Reports/UcTm" + BaseSetting.GameFormat.ToLower(CultureInfo.CurrentCulture) + ".xaml";
-        TmFrameSource = src;
+        TmFrameSource = "/Views/Reports/UcTm" + BaseSetting.GameFormat.ToLower(CultureInfo.CurrentCulture) + ".xaml";
 
         // 全印刷ボタン ボタンビジビリティ
         AllPrintButtonVisibility = BaseSetting?.Groups >= 2;
