@@ -339,18 +339,18 @@ namespace TMApp.ViewModels
                 {
                     // A slot may hold a player outside PlayerDatas, for instance one hidden by the
                     // play-off filter; such a player is read from storage and reset as well.
-                    var playerData1 = FindPlayer(box.PlayerNo);
-                    if (playerData1 == null)
+                    var playerData = FindPlayer(box.PlayerNo);
+                    if (playerData == null)
                     {
                         continue;
                     }
-                    playerData1.Kumi = null;
-                    playerData1.KumiOfNumber = null;
-                    playerData1.WinFlag = WinFlagType.Invalid;
+                    playerData.Kumi = null;
+                    playerData.KumiOfNumber = null;
+                    playerData.WinFlag = WinFlagType.Invalid;
                     // BoxSetOK is set to true here, as in PlayerClearBox, while a single unassign
                     // sets it to false.
-                    playerData1.BoxSetOK = true;
-                    PlayerDataMethod.SaveValue(playerData1);
+                    playerData.BoxSetOK = true;
+                    PlayerDataMethod.SaveValue(playerData);
                 }
             }
             // Slots are cleared after the players so each player is still found through its slot

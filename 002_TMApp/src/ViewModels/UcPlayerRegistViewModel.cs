@@ -1022,7 +1022,7 @@ namespace TMApp.ViewModels
             set { SetProperty(ref selectidx, value); }
         }
 
-        private IPlayerData selectPalyerData;
+        private IPlayerData selectPlayerData;
         private int selectidx;
 
         public ObservableCollection<IBoxData> BoxDatas
@@ -1035,10 +1035,10 @@ namespace TMApp.ViewModels
         }
         public IPlayerData SelectPlayerData
         {
-            get { return selectPalyerData; }
+            get { return selectPlayerData; }
             set
             {
-                SetProperty(ref selectPalyerData, value);
+                SetProperty(ref selectPlayerData, value);
             }
         }
 

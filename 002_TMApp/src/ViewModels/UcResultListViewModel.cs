@@ -247,21 +247,21 @@ public class UcResultListViewModel : BindableBase {
             await Task.Run(() => {
                 // Both lists are read in full on a worker thread so the screen stays responsive
                 // while the database is read.
-                var matchList = BoxDataMethod.SelectAllData2List();
+                var boxDataList = BoxDataMethod.SelectAllData2List();
                 var playerDataList = PlayerDataMethod.SelectAllData2List();
                 GameResult = GameResultMethod.GetGameResult(
                 GetGameType.End,
-                matchList,
+                boxDataList,
                 playerDataList,
                 null, null, null, null,
                 GameTorikeshiCommand);
                 EndGameCount = GameResult.Count;
             }).ConfigureAwait(true);
-        } catch(SQLiteException ex1) {
+        } catch(SQLiteException ex) {
             // The wait cursor is cleared before the error dialog so the dialog is not shown under
             // a busy cursor; finally clears it again, which is harmless.
             Consts.CursorsWait(false);
-            Log.Error(ex1);
+            Log.Error(ex);
             DialogService.ShowMessageErr(Resources.ResultEnd_E001, AppStatus.AppName);
         } finally {
             Consts.CursorsWait(false);

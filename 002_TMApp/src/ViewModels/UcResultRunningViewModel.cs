@@ -312,8 +312,8 @@ public class UcResultRunningViewModel : BindableBase
         try
         {
             Consts.CursorsWait(true);
-            // temp is assigned inside the worker and read after the await.
-            var temp = new ObservableCollection<IGameResult>();
+            // gameResults is assigned inside the worker and read after the await.
+            var gameResults = new ObservableCollection<IGameResult>();
 
             await Task.Run(() =>
             {
@@ -321,11 +321,11 @@ public class UcResultRunningViewModel : BindableBase
                 var playerData = PlayerDataMethod.SelectAllData2List();
                 // Loads the Yotei list with GameEndCommand and GameStopCommand in the same
                 // argument positions as GetGameResult.
-                temp = GameResultMethod.GetGameResult(GetGameType.Yotei, boxData, playerData, null, null, GameEndCommand, GameStopCommand, null, null, null, null);
+                gameResults = GameResultMethod.GetGameResult(GetGameType.Yotei, boxData, playerData, null, null, GameEndCommand, GameStopCommand, null, null, null, null);
 
             }).ConfigureAwait(true);
 
-            return temp;
+            return gameResults;
         }
         catch (SQLiteException e)
         {

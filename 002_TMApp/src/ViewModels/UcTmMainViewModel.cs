@@ -127,13 +127,13 @@ public class UcTmMainViewModel : BindableBase {
         if(excelPrintFlg){
             // EXCEL 出力
             // 出力クラス開始
-            ITmExcelPrintMethod prpcessClass = Container.Resolve<ITmExcelPrintMethod>();
+            ITmExcelPrintMethod excelPrintMethod = Container.Resolve<ITmExcelPrintMethod>();
             // 印刷パラメタ設定
             ITmExcelParam prm = Container.Resolve<ITmExcelParam>();
             prm.PointDisp = TmSelect.PointDisp;
             // 出力データ準備
             if(string.IsNullOrEmpty(param)){
-                ITmExcelBlock vm = prpcessClass.GetVmInstance();
+                ITmExcelBlock vm = excelPrintMethod.GetVmInstance();
                 prm.BlockItems.Add(vm);
             } else {
                 int orgKumi = TmSelect.Kumi;
@@ -143,22 +143,22 @@ public class UcTmMainViewModel : BindableBase {
                 foreach(KumiList klist in KumiLists) {
                     // 対象組を印刷処理データに入れ込む
                     TmSelect.Kumi = int.Parse(klist.Kumi, CultureInfo.CurrentCulture);
-                    ITmExcelBlock vm = prpcessClass.GetVmInstance();
+                    ITmExcelBlock vm = excelPrintMethod.GetVmInstance();
                     prm.BlockItems.Add(vm);
                 }
                 TmSelect.Kumi = orgKumi;
                 TmSelect.DispUpdateFlag = true;
             }
             // パラメータ設定
-            prpcessClass.TmExcelParam = prm;
+            excelPrintMethod.TmExcelParam = prm;
             // 出力先取得
-            prpcessClass.OutputPath = prpcessClass.GetOutputPath();
+            excelPrintMethod.OutputPath = excelPrintMethod.GetOutputPath();
             // An empty path is treated as the user cancelling, and nothing is written.
-            if(prpcessClass.OutputPath.IsNullOrEmpty()){
+            if(excelPrintMethod.OutputPath.IsNullOrEmpty()){
                 return;
             }
             // プロセスへ引渡・起動
-            if(DialogService.ShowDialogRunning(prpcessClass.ExcelPrint)){
+            if(DialogService.ShowDialogRunning(excelPrintMethod.ExcelPrint)){
                 // 正常終了
                 DialogService.ShowMessageInfo("Excel出力が終わりました。");
             }else{
