@@ -405,7 +405,7 @@ namespace TMApp.ViewModels
             // [設定]⇒"入力開始！"
             if (AppStatus.Settings == Consts.SettingNO)
             {
-                // Settings are not finished, so the game-start step and later steps stay Unused.
+                // Settings are not finished, so the game-start step and later steps stay Pending.
                 Steps[1].State = StepStateType.Active;
                 return;
             }
@@ -416,7 +416,7 @@ namespace TMApp.ViewModels
             // [試合開始]⇒"入力開始！"
             if (AppStatus.GameStart == Consts.NotGameStart)
             {
-                // Play has not started, so the progress step stays Unused.
+                // Play has not started, so the progress step stays Pending.
                 Steps[2].State = StepStateType.Active;
                 return;
             }

@@ -152,8 +152,8 @@ namespace TMApp.ViewModels
         /// </summary>
         private List<int> selectPlayers;
         /// <summary>
-        /// The placement mode chosen in the second dialog. Normal calls BoxAutoSet, and any other
-        /// value calls BoxAutoSetHome.
+        /// The placement mode chosen in the second dialog. Individual calls BoxAutoSet, and any
+        /// other value calls BoxAutoSetHome.
         /// </summary>
         private AutoPositionType autoPositionType;
 

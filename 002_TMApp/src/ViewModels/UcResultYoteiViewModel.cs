@@ -696,7 +696,7 @@ namespace TMApp.ViewModels
                 if (SelectGameResult.GameResultDtls[idx].BoxData.PlayerNo == Consts.PlayerNotSet) return;
 
                 var boxData = SelectGameResult.GameResultDtls[idx].BoxData;
-                // Toggles the flag: NoKiken becomes Kiken, and any other value becomes NoKiken.
+                // Toggles the flag: Normal becomes Kiken, and any other value becomes Normal.
                 // The grid row itself is not saved here, only the box.
                 boxData.KikenFlag = SelectGameResult.GameResultDtls[idx].BoxData.KikenFlag == KikenFlag.Normal ? KikenFlag.Kiken : KikenFlag.Normal;
 
