@@ -794,7 +794,7 @@ namespace TMApp.ViewModels
             // without a player. PlayerNo 0 means empty.
             foreach (var x in BoxDataMethod.GetW1BoxDataSelect())
             {
-                if (x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == 0)
+                if (x.FreeSpace == FreeSpace.NotFreeSpace && x.PlayerNo == Consts.PlayerNotSet)
                 {
                     exists = true;
                     break;

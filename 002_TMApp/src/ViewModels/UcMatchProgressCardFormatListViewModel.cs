@@ -367,7 +367,7 @@ namespace TMApp.ViewModels
       if (actionTargetCard.GameResultDtls.Any(p =>
         p.BoxData.FreeSpace == FreeSpace.NotFreeSpace &&
         p.BoxData.KikenFlag == KikenFlag.Normal &&
-        p.PlayerData.PlayerNo == 0))
+        p.PlayerData.PlayerNo == Consts.PlayerNotSet))
       {
         return;
       }

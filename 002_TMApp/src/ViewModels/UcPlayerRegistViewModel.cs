@@ -976,7 +976,7 @@ namespace TMApp.ViewModels
             {
                 return this.PlayerDatas.Count >= this.SelectIdx + 1 &&
                     SelectPlayerData is not null &&
-                    SelectPlayerData.PlayerNo != 0;
+                    SelectPlayerData.PlayerNo != Consts.PlayerNotSet;
             }
             else //"FreeSpace"の場合
             {

@@ -366,7 +366,7 @@ namespace TMApp.ViewModels
             // Skips the call when either side is a usable, non-forfeited box whose player number
             // is 0.
             if (SelectGameResult.GameResultDtls.Any(p => p.BoxData.FreeSpace == FreeSpace.NotFreeSpace
-                && p.BoxData.KikenFlag == KikenFlag.Normal && p.PlayerData.PlayerNo == 0))
+                && p.BoxData.KikenFlag == KikenFlag.Normal && p.PlayerData.PlayerNo == Consts.PlayerNotSet))
                 return;
 
             // Fire and forget: the command returns at once, and only RpcException is handled
